@@ -1,0 +1,9 @@
+namespace AlreNor.Hub
+{
+    /// <summary>
+    /// Declares no members.
+    /// </summary>
+    internal class CrossPromotion
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace AlreNor.Services.DevTools.Event 
+{
+    public interface IHandler
+    {
+        int GetId();
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace AlreNor.Services.DevTools.Event 
+{
+    public interface IListenerRef : IDisposable
+    {
+        bool IsDisposed();
+        void Dispose(bool disposing);
+    }
+}
