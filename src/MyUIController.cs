@@ -1,11 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using AlreNorIGP;
-using AlreNorIGP.SDKProject;
 using AlreNor.Services.CustomUserData;
 using AlreNor.Services.DevTools;
-using AlreNor.Services.DevTools.Attributes;
 using AlreNor.Services.DevTools.Event;
 using AlreNor.Services.DevTools.EventListener;
 using AlreNor.Services.MetaGame.Shop;

@@ -1,5 +1,4 @@
 using AlreNor.Services.ExternalServices.GameAnalytics;
-using AlreNor.Services.MetaGame.RewardedAds;
 using AlreNor.Services.MetaGame.Shop;
 using RSG;
 using UnityEngine;

@@ -1,7 +1,5 @@
 using AlreNor.Services.DevTools.Event;
 using AlreNor.Services.ExternalServices.IAP;
-using AlreNor.Services.MetaGame.Item;
-using AlreNor.Services.MetaGame.RewardedAds;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,4 +1,3 @@
-using AlreNor.Services.GamePlay.watchers;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using AlreNor.Services.DevTools.Event;
-using AlreNor.Services.InAppPurchase;
 using AlreNor.Services.MetaGame.Shop;
 
 

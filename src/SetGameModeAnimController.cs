@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using AlreNor.Services.DevTools.Event;
 using UnityEngine;
-using UnityEngine.EventSystems;
 
 /// <summary>
 /// Plays the animator trigger for the game mode set by each "setGameMode" event.

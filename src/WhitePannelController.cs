@@ -1,4 +1,3 @@
-using AlreNorIGP;
 using AlreNor.Services.DevTools.EventListener;
 using UnityEngine;
 

@@ -3,7 +3,6 @@ using System.Linq;
 using AlreNor.Services.MetaGame.Shop;
 using RSG;
 using UnityEngine;
-using UnityEngine.Purchasing;
 
 namespace AlreNor.Services.MetaGame.Chest
 {

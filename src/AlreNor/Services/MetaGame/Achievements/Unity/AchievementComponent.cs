@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 using AlreNor.Services.MetaGame.Achievements.Model;
-using AlreNor.Modules.Localization;
 
 namespace AlreNor.Services.MetaGame.Achievements.Unity
 {

@@ -1,10 +1,6 @@
 using System;
-using AlreNor.Core;
 using UnityEngine;
-using AlreNor.Services.Audio;
 using AlreNor.Tools.Extensions;
-using AlreNor.Services.MetaGame.Shop.Unity;
-using AlreNor.Modules.Localization;
 using RSG;
 using AlreNor.Services.MetaGame.Achievements.Model;
 using UnityEngine.UI;
