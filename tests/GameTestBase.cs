@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Linq;
 using System.Reflection;
+using System.Reflection.Emit;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -14,10 +15,16 @@ public abstract class GameTestBase : IDisposable
 {
     protected GameTestBase()
     {
+        ResetStatics(typeof(UnityEngine.Object).Assembly);
+        ResetStatics(typeof(MyGameController).Assembly);
         StandIn.Host.Reset();
-        foreach (var assembly in new[] { typeof(MyGameController).Assembly, typeof(UnityEngine.Object).Assembly })
-            foreach (var type in assembly.GetTypes().Where(t => !t.ContainsGenericParameters && !t.Name.StartsWith("<")))
-                ResetStatics(type);
+    }
+
+    /// <summary>A restart of the game: its static state as at start-up, the saved data kept.</summary>
+    protected static void ResetStatics(Assembly assembly)
+    {
+        foreach (var type in assembly.GetTypes().Where(t => !t.ContainsGenericParameters && !t.Name.StartsWith("<")))
+            ResetStatics(type);
     }
 
     private static void ResetStatics(Type type)
@@ -26,7 +33,13 @@ public abstract class GameTestBase : IDisposable
             if (!field.IsLiteral && !field.IsInitOnly) field.SetValue(null, null);
             else if (!field.IsLiteral && field.GetValue(null) is IDictionary dictionary) dictionary.Clear();
             else if (!field.IsLiteral && field.GetValue(null) is IList list && !list.IsFixedSize) list.Clear();
-        type.TypeInitializer?.Invoke(null, null);
+        if (type.TypeInitializer == null) return;
+        // Invoking the static constructor through reflection does not run it again; a call from emitted code does.
+        var init = new DynamicMethod("init", null, Type.EmptyTypes, type.Module, true);
+        var il = init.GetILGenerator();
+        il.Emit(OpCodes.Call, type.TypeInitializer);
+        il.Emit(OpCodes.Ret);
+        init.Invoke(null, null);
     }
 
     public void Dispose() => StandIn.Host.Reset();

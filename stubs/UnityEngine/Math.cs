@@ -1,0 +1,159 @@
+// Stand-in for the engine's math types: Vector2, Vector3, Quaternion, Color, Rect, Mathf, Random.
+using System;
+
+namespace UnityEngine
+{
+    public struct Vector2
+    {
+        public float x, y;
+        public Vector2(float x, float y) { this.x = x; this.y = y; }
+        public static Vector2 zero => new(0, 0);
+        public static Vector2 one => new(1, 1);
+        public static Vector2 up => new(0, 1);
+        public float magnitude => MathF.Sqrt(x * x + y * y);
+        public float sqrMagnitude => x * x + y * y;
+        public Vector2 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
+        public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
+        public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
+        public static Vector2 operator +(Vector2 a, Vector2 b) => new(a.x + b.x, a.y + b.y);
+        public static Vector2 operator -(Vector2 a, Vector2 b) => new(a.x - b.x, a.y - b.y);
+        public static Vector2 operator -(Vector2 a) => new(-a.x, -a.y);
+        public static Vector2 operator *(Vector2 a, float d) => new(a.x * d, a.y * d);
+        public static Vector2 operator *(float d, Vector2 a) => new(a.x * d, a.y * d);
+        public static Vector2 operator /(Vector2 a, float d) => new(a.x / d, a.y / d);
+        public static bool operator ==(Vector2 a, Vector2 b) => (a - b).sqrMagnitude < 1e-10f;
+        public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
+        public static implicit operator Vector2(Vector3 v) => new(v.x, v.y);
+        public static implicit operator Vector3(Vector2 v) => new(v.x, v.y, 0);
+        public override bool Equals(object o) => o is Vector2 v && x == v.x && y == v.y;
+        public override int GetHashCode() => HashCode.Combine(x, y);
+        public override string ToString() => $"({x:F2}, {y:F2})";
+    }
+
+    public struct Vector3
+    {
+        public float x, y, z;
+        public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
+        public static Vector3 zero => new(0, 0, 0);
+        public static Vector3 one => new(1, 1, 1);
+        public static Vector3 up => new(0, 1, 0);
+        public float magnitude => MathF.Sqrt(x * x + y * y + z * z);
+        public float sqrMagnitude => x * x + y * y + z * z;
+        public Vector3 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
+        public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
+        public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
+        public static Vector3 Scale(Vector3 a, Vector3 b) => new(a.x * b.x, a.y * b.y, a.z * b.z);
+        internal static Vector3 Unscale(Vector3 a, Vector3 b) => new(b.x == 0 ? 0 : a.x / b.x, b.y == 0 ? 0 : a.y / b.y, b.z == 0 ? 0 : a.z / b.z);
+        public static Vector3 operator +(Vector3 a, Vector3 b) => new(a.x + b.x, a.y + b.y, a.z + b.z);
+        public static Vector3 operator -(Vector3 a, Vector3 b) => new(a.x - b.x, a.y - b.y, a.z - b.z);
+        public static Vector3 operator -(Vector3 a) => new(-a.x, -a.y, -a.z);
+        public static Vector3 operator *(Vector3 a, float d) => new(a.x * d, a.y * d, a.z * d);
+        public static Vector3 operator *(float d, Vector3 a) => a * d;
+        public static Vector3 operator /(Vector3 a, float d) => new(a.x / d, a.y / d, a.z / d);
+        public static bool operator ==(Vector3 a, Vector3 b) => (a - b).sqrMagnitude < 1e-10f;
+        public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
+        public override bool Equals(object o) => o is Vector3 v && x == v.x && y == v.y && z == v.z;
+        public override int GetHashCode() => HashCode.Combine(x, y, z);
+        public override string ToString() => $"({x:F2}, {y:F2}, {z:F2})";
+    }
+
+    public struct Quaternion
+    {
+        public float x, y, z, w;
+        public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+        public static Quaternion identity => new(0, 0, 0, 1);
+
+        // Rotation about z, then x, then y, as the engine composes Euler angles.
+        public static Quaternion Euler(float x, float y, float z)
+        {
+            static Quaternion Axis(float deg, int axis)
+            {
+                float h = deg * Mathf.Deg2Rad / 2, s = MathF.Sin(h);
+                return new Quaternion(axis == 0 ? s : 0, axis == 1 ? s : 0, axis == 2 ? s : 0, MathF.Cos(h));
+            }
+            return Axis(y, 1) * Axis(x, 0) * Axis(z, 2);
+        }
+        public static Quaternion Euler(Vector3 e) => Euler(e.x, e.y, e.z);
+        public static Quaternion Inverse(Quaternion q) => new(-q.x, -q.y, -q.z, q.w);
+
+        public Vector3 eulerAngles
+        {
+            get
+            {
+                float sx = Mathf.Clamp(2 * (w * x - y * z), -1, 1);
+                float ex = MathF.Asin(sx), ey, ez;
+                if (MathF.Abs(sx) < 0.9999f)
+                {
+                    ey = MathF.Atan2(2 * (w * y + x * z), 1 - 2 * (x * x + y * y));
+                    ez = MathF.Atan2(2 * (w * z + x * y), 1 - 2 * (x * x + z * z));
+                }
+                else { ey = MathF.Atan2(2 * (x * z - w * y) * -1, 1 - 2 * (y * y + z * z)); ez = 0; }
+                static float Deg(float r) { float d = r * Mathf.Rad2Deg % 360; return d < 0 ? d + 360 : d; }
+                return new Vector3(Deg(ex), Deg(ey), Deg(ez));
+            }
+        }
+
+        public static Quaternion operator *(Quaternion a, Quaternion b) => new(
+            a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
+            a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
+            a.w * b.z + a.z * b.w + a.x * b.y - a.y * b.x,
+            a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
+        public static Vector3 operator *(Quaternion q, Vector3 v)
+        {
+            var r = q * new Quaternion(v.x, v.y, v.z, 0) * Inverse(q);
+            return new Vector3(r.x, r.y, r.z);
+        }
+        public override string ToString() => $"({x:F3}, {y:F3}, {z:F3}, {w:F3})";
+    }
+
+    public struct Color
+    {
+        public float r, g, b, a;
+        public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
+        public Color(float r, float g, float b) : this(r, g, b, 1) { }
+        public static Color white => new(1, 1, 1);
+        public static Color black => new(0, 0, 0);
+        public static Color clear => new(0, 0, 0, 0);
+        public static Color red => new(1, 0, 0);
+        public static Color green => new(0, 1, 0);
+        public static Color blue => new(0, 0, 1);
+        public static Color yellow => new(1, 0.92f, 0.016f);
+        public static Color gray => new(0.5f, 0.5f, 0.5f);
+        public static Color magenta => new(1, 0, 1);
+        public static Color operator *(Color c, float d) => new(c.r * d, c.g * d, c.b * d, c.a * d);
+        public static Color Lerp(Color x, Color y, float t)
+        {
+            t = Mathf.Clamp01(t);
+            return new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t);
+        }
+        public override string ToString() => $"RGBA({r:F3}, {g:F3}, {b:F3}, {a:F3})";
+    }
+
+    public struct Rect
+    {
+        public float x, y, width, height;
+        public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
+    }
+
+    public static class Mathf
+    {
+        public const float Rad2Deg = 180f / MathF.PI, Deg2Rad = MathF.PI / 180f;
+        public static float Abs(float f) => MathF.Abs(f);
+        public static float Atan2(float y, float x) => MathF.Atan2(y, x);
+        public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
+        public static float Clamp01(float v) => Clamp(v, 0, 1);
+        public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
+        public static int FloorToInt(float f) => (int)MathF.Floor(f);
+        public static int CeilToInt(float f) => (int)MathF.Ceiling(f);
+    }
+
+    public static class Random
+    {
+        static System.Random rng = new();
+        public static void InitState(int seed) => rng = new System.Random(seed);
+        /// <summary>Between min (inclusive) and max (exclusive); max when they are equal.</summary>
+        public static int Range(int minInclusive, int maxExclusive) => maxExclusive <= minInclusive ? minInclusive : rng.Next(minInclusive, maxExclusive);
+        public static float Range(float minInclusive, float maxInclusive) => minInclusive + (float)rng.NextDouble() * (maxInclusive - minInclusive);
+        public static float value => (float)rng.NextDouble();
+    }
+}
