@@ -20,7 +20,7 @@ namespace AlreNor.Hub
         [SerializeField]
         private GameObject AppContainer;
         [SerializeField]
-        private CrossPromotionBehaviour FeatureImage;
+        private CrossPromotionMediasView FeatureImage;
 
         public override string Name { get { return "Apps"; } }
 

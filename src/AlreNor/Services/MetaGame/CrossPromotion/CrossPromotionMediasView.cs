@@ -20,6 +20,7 @@ namespace AlreNor.Services.MetaGame.CrossPromotion
         private string crossPromoUrl;
         private string adType;
 
+        public bool IsLoading { get; private set; } = true;
 
         /// <summary>
         /// Both media targets start hidden, and only the one matching the format is shown once data
@@ -72,6 +73,7 @@ namespace AlreNor.Services.MetaGame.CrossPromotion
                 // format compete for the same player.
                 CrossPromotionController.crossPromotionVideoPlayer[adType].targetTexture = renderTexture;
                 CrossPromotionController.crossPromotionVideoPlayer[adType].Play();
+                IsLoading = false;
             }
             else
             {
@@ -80,6 +82,7 @@ namespace AlreNor.Services.MetaGame.CrossPromotion
                 // download finishes.
                 CrossPromotionController.promotions[adType].PromotionMedia.GetSprite().Then((sprite) => {
                     image.sprite = sprite;
+                    IsLoading = false;
                 });
             }
         }
