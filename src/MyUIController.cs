@@ -144,7 +144,7 @@ public class MyUIController : MonoBehaviour
         );
         EventListenerCenter.GetPool("stage").SubscribeUntilDestroy<int>("stageIndex", gameObject, UpdateLevelTexts);
         // Death hides the in-game UI and starts the death sequence. Reviving closes the death
-        // panel.
+        // panel and brings the in-game UI back.
         EventListenerCenter.GetPool("player").SubscribeUntilDestroy<bool>("die", gameObject, playerIsDie =>
         {
             if (playerIsDie)
@@ -155,6 +155,7 @@ public class MyUIController : MonoBehaviour
             else
             {
                 _deathMenuController.SetActive(false);
+                _inGameUI.SetActive(true);
             }
         });
     }
