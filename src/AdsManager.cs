@@ -11,7 +11,7 @@ using UnityEngine;
 /// </summary>
 public class AdsManager : MonoBehaviour
 {
-    protected const string NoAdsProductId = "com.alrenor.dashvalley.noads";
+    public const string NoAdsProductId = "com.alrenor.dashvalley.noads";
 
     [HideInInspector] public bool hasNoAds;
     protected readonly string noAdsKey = "noAds";

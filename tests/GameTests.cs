@@ -344,7 +344,7 @@ public class GameTests : GameTestBase
         Assert.False(Active("GlobalLoading"));
         Assert.False(Game._myAdsManager.hasNoAds);
 
-        IAPManager.MarkPaid("com.alrenor.dashvalley.noads");
+        IAPManager.MarkPaid(AdsManager.NoAdsProductId);
         Assert.True(Click("BuyNoAdsButton"));
         Host.RunFrames(2);
         Assert.True(Game._myAdsManager.hasNoAds);

@@ -76,23 +76,6 @@ namespace UnityEngine
         public static Quaternion Euler(Vector3 e) => Euler(e.x, e.y, e.z);
         public static Quaternion Inverse(Quaternion q) => new(-q.x, -q.y, -q.z, q.w);
 
-        public Vector3 eulerAngles
-        {
-            get
-            {
-                float sx = Mathf.Clamp(2 * (w * x - y * z), -1, 1);
-                float ex = MathF.Asin(sx), ey, ez;
-                if (MathF.Abs(sx) < 0.9999f)
-                {
-                    ey = MathF.Atan2(2 * (w * y + x * z), 1 - 2 * (x * x + y * y));
-                    ez = MathF.Atan2(2 * (w * z + x * y), 1 - 2 * (x * x + z * z));
-                }
-                else { ey = MathF.Atan2(2 * (x * z - w * y) * -1, 1 - 2 * (y * y + z * z)); ez = 0; }
-                static float Deg(float r) { float d = r * Mathf.Rad2Deg % 360; return d < 0 ? d + 360 : d; }
-                return new Vector3(Deg(ex), Deg(ey), Deg(ez));
-            }
-        }
-
         public static Quaternion operator *(Quaternion a, Quaternion b) => new(
             a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
             a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
@@ -121,11 +104,6 @@ namespace UnityEngine
         public static Color gray => new(0.5f, 0.5f, 0.5f);
         public static Color magenta => new(1, 0, 1);
         public static Color operator *(Color c, float d) => new(c.r * d, c.g * d, c.b * d, c.a * d);
-        public static Color Lerp(Color x, Color y, float t)
-        {
-            t = Mathf.Clamp01(t);
-            return new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t);
-        }
         public override string ToString() => $"RGBA({r:F3}, {g:F3}, {b:F3}, {a:F3})";
     }
 
@@ -150,10 +128,8 @@ namespace UnityEngine
     public static class Random
     {
         static System.Random rng = new();
-        public static void InitState(int seed) => rng = new System.Random(seed);
         /// <summary>Between min (inclusive) and max (exclusive); max when they are equal.</summary>
         public static int Range(int minInclusive, int maxExclusive) => maxExclusive <= minInclusive ? minInclusive : rng.Next(minInclusive, maxExclusive);
         public static float Range(float minInclusive, float maxInclusive) => minInclusive + (float)rng.NextDouble() * (maxInclusive - minInclusive);
-        public static float value => (float)rng.NextDouble();
     }
 }
