@@ -3,6 +3,8 @@ using System.Collections;
 using System.Linq;
 using System.Reflection;
 using System.Reflection.Emit;
+using System.Threading;
+using RSG;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -40,6 +42,29 @@ public abstract class GameTestBase : IDisposable
         il.Emit(OpCodes.Call, type.TypeInitializer);
         il.Emit(OpCodes.Ret);
         init.Invoke(null, null);
+    }
+
+    /// <summary>Runs frames until done, or fails; answers from the server arrive on other threads.</summary>
+    protected static void RunUntil(Func<bool> done, int maxFrames = 600)
+    {
+        for (int i = 0; i < maxFrames && !done(); i++)
+        {
+            StandIn.Host.RunFrame();
+            if (i % 10 == 9) Thread.Sleep(1);
+        }
+        Assert.True(done(), "condition not reached in " + maxFrames + " frames");
+    }
+
+    /// <summary>Runs frames until the promise settles; its value, or its rejection thrown.</summary>
+    protected static T Settle<T>(IPromise<T> promise)
+    {
+        T value = default;
+        Exception error = null;
+        bool done = false;
+        promise.Then(v => { value = v; done = true; }).Catch(e => { error = e; done = true; });
+        RunUntil(() => done, 3000);
+        if (error != null) throw error;
+        return value;
     }
 
     public void Dispose() => StandIn.Host.Reset();

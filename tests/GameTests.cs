@@ -59,12 +59,6 @@ public class GameTests : GameTestBase
     private static string Text(string name) => GameObject.Find(name).GetComponent<TextMeshProUGUI>().text;
     private static void DashUp() => Program.Drag(new Vector2(540, 900), new Vector2(540, 600));
 
-    private static void RunUntil(Func<bool> done, int maxFrames = 600)
-    {
-        for (int i = 0; i < maxFrames && !done(); i++) Host.RunFrame();
-        Assert.True(done(), "condition not reached in " + maxFrames + " frames");
-    }
-
     private static void DieByFalling()
     {
         DashUp();

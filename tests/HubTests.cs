@@ -42,17 +42,6 @@ public class HubTests : GameTestBase, IDisposable
     private static bool Requested(string request) => GameServer.Server.Requests.Contains(request);
     private static GameObject Find(string name) => GameObject.Find(name);
 
-    /// <summary>Runs frames (the server answers on other threads) until done, or fails.</summary>
-    private static void RunUntil(Func<bool> done)
-    {
-        for (int i = 0; i < 400 && !done(); i++)
-        {
-            Host.RunFrame();
-            Thread.Sleep(5);
-        }
-        Assert.True(done());
-    }
-
     private static void WinStage()
     {
         var player = MyGameController.Instance._playerController;

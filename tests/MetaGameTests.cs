@@ -23,18 +23,6 @@ using Xunit;
 
 public class MetaGameTests : GameTestBase
 {
-    private static T Settle<T>(IPromise<T> promise)
-    {
-        T value = default;
-        Exception error = null;
-        bool done = false;
-        promise.Then(v => { value = v; done = true; }).Catch(e => { error = e; done = true; });
-        for (int i = 0; i < 300 && !done; i++) Host.RunFrame();
-        Assert.True(done, "promise not settled");
-        if (error != null) throw error;
-        return value;
-    }
-
     private static void Settle(IPromise promise)
     {
         var settled = new Promise<bool>();

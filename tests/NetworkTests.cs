@@ -41,24 +41,6 @@ public class NetworkTests : GameTestBase, IDisposable
         return "http://127.0.0.1:" + port + "/";
     }
 
-    /// <summary>Runs frames until the promise settles; its value, or its rejection thrown.</summary>
-    private static T Settle<T>(IPromise<T> promise)
-    {
-        T value = default;
-        Exception error = null;
-        bool done = false;
-        promise.Then(v => { value = v; done = true; }).Catch(e => { error = e; done = true; });
-        var clock = Stopwatch.StartNew();
-        while (!done && clock.Elapsed < TimeSpan.FromSeconds(15))
-        {
-            Host.RunFrame();
-            Thread.Sleep(2);
-        }
-        Assert.True(done, "promise did not settle");
-        if (error != null) throw error;
-        return value;
-    }
-
     private static List<string> Requests()
     {
         lock (GameServer.Server.Requests) return GameServer.Server.Requests.ToList();
