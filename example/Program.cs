@@ -96,6 +96,7 @@ public static class Program
             .Where(t => !string.IsNullOrEmpty(t.text));
         Console.WriteLine("texts: " + string.Join(", ", texts.Select(t => t.name + "=\"" + t.text + "\"")));
         var game = MyGameController.Instance;
+        if (game == null) return;
         var stage = game._myStageController;
         var mode = typeof(MyGameController).GetField("_gameMode", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(game);
         var best = UserDataSaver.AddModule<ScoreSaveModule>("score").GetBestScore("infinite");

@@ -50,7 +50,7 @@ public abstract class GameTestBase : IDisposable
         for (int i = 0; i < maxFrames && !done(); i++)
         {
             StandIn.Host.RunFrame();
-            if (i % 10 == 9) Thread.Sleep(1);
+            Thread.Sleep(2);
         }
         Assert.True(done(), "condition not reached in " + maxFrames + " frames");
     }

@@ -1,10 +1,11 @@
 // Stand-in for the ad network: rewarded ads that are always watched to the end.
+using System.Collections;
 using RSG;
 using UnityEngine;
 
 namespace AlreNor.Services.ExternalServices.Ads
 {
-    public class AdsCenter
+    public class AdsCenter : MonoBehaviour
     {
         /// <summary>Null until <see cref="Init"/>.</summary>
         public static AdsCenter Instance { get; private set; }
@@ -19,16 +20,27 @@ namespace AlreNor.Services.ExternalServices.Ads
         public static void Init()
         {
             if (Instance != null) return;
-            Instance = new AdsCenter { IsRewardedReady = true };
+            var go = new GameObject("[AdsCenter]");
+            DontDestroyOnLoad(go);
+            Instance = go.AddComponent<AdsCenter>();
+            Instance.IsRewardedReady = true;
             Debug.Log("[Ads] initialised");
         }
 
-        /// <summary>Shows a rewarded ad; resolves true when it was watched.</summary>
+        /// <summary>Shows a rewarded ad; resolves true once it was watched, a frame later.</summary>
         public IPromise<bool> ShowRewarded()
         {
+            var watched = new Promise<bool>();
+            StartCoroutine(Show(watched));
+            return watched;
+        }
+
+        private IEnumerator Show(Promise<bool> watched)
+        {
+            yield return null;
             RewardedShown++;
             Debug.Log("[Ads] rewarded ad " + RewardedShown + " watched");
-            return Promise<bool>.Resolved(true);
+            watched.Resolve(true);
         }
     }
 }
