@@ -21,13 +21,12 @@ using UnityEngine.UI.Extensions;
 /// </summary>
 public static class GameScene
 {
-    public const string Name = "Game", HubLandscape = "HubLandscape", HubPortrait = "HubPortrait";
-    public static readonly string[] SkinIds = { "dot", "square", "triangle", "ring", "star", "heart", "diamond", "crown" };
+    public const string HubLandscape = "HubLandscape", HubPortrait = "HubPortrait";
+    static readonly string[] SkinIds = { "dot", "square", "triangle", "ring", "star", "heart", "diamond", "crown" };
 
     /// <summary>Registers the scenes this one can load, then loads it.</summary>
     public static void Build()
     {
-        Host.RegisterScene(Name, Build);
         Host.RegisterScene(HubLandscape, HubScene.Build);
         Host.RegisterScene(HubPortrait, HubScene.Build);
         Host.BeginScene();
@@ -80,7 +79,7 @@ public static class GameScene
         var background = Obj("Background", camera);
         var paralax = new GameObject[4];
         for (int i = 0; i < 4; i++) paralax[i] = Obj("Paralax" + (i + 1), camera);
-        foreach (var bg in new[] { background }) bg.AddComponent<SpriteRenderer>();
+        background.AddComponent<SpriteRenderer>();
         foreach (var p in paralax) p.AddComponent<SpriteRenderer>();
 
         var rb = player.AddComponent<Rigidbody2D>();
@@ -372,6 +371,8 @@ public static class GameScene
             var line = Collider("FinishLine", root, new Vector2(0, 4.15f), new Vector2(11, 1));
             line.tag = "Finish";
             line.GetComponent<BoxCollider2D>().isTrigger = true;
+            // Never a random pattern: infinite mode has no finish.
+            pattern.MinScore = int.MaxValue;
         }
         return Prefab(root).GetComponent<PatternController>();
     }

@@ -27,7 +27,6 @@ public class PlayerController : MonoBehaviour
     private Vector2 _dashVector;
     private bool _isAiming;
     private bool _isSlowmo;
-    private GameMode _gameMode;
     private readonly ListenerRef _listenerRef = new ListenerRef();
 
     public void Init()
@@ -46,7 +45,6 @@ public class PlayerController : MonoBehaviour
         EventListenerCenter.GetPool("finger").SubscribeUntilDestroy<Vector2>("up", gameObject, Release);
         // The last aimed pull is the one the release dashes with.
         EventDispatcher.Listen<Vector2>(_listenerRef, "setDashVector", vector => _dashVector = vector);
-        EventDispatcher.Listen<GameMode>(_listenerRef, "setGameMode", mode => _gameMode = mode);
     }
 
     private void Update()
@@ -123,8 +121,7 @@ public class PlayerController : MonoBehaviour
 
     private void OnTriggerEnter2D(Collider2D other)
     {
-        // Infinite mode has no end: finish lines of its patterns are passed through.
-        if (IsDie || HaveWin || _gameMode == GameMode.INFINITE || !other.gameObject.CompareTag("Finish")) return;
+        if (IsDie || HaveWin || !other.gameObject.CompareTag("Finish")) return;
         HaveWin = true;
         Freeze(transform.position);
         EventListenerCenter.GetPool("player").SetValueAndForceNotify("haveWin", true);

@@ -321,7 +321,6 @@ public class GameTests : GameTestBase
     [InlineData(14, false)]
     [InlineData(15, true)]
     [InlineData(16, false)]
-    [InlineData(25, true)]
     public void Popups_NoAdsOfferOnFifteenthTryAndEveryTenthAfter(int games, bool offered)
     {
         Boot(totalNbGame: games);

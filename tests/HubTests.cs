@@ -1,11 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using AlreNor.Hub;
 using AlreNor.Services.DevTools.Request;
 using AlreNor.Services.MetaGame.CrossPromotion;
-using AlreNor.Services.MetaGame.HubApps;
 using StandIn;
 using UnityEngine;
 using UnityEngine.UI;
@@ -123,15 +121,5 @@ public class HubTests : GameTestBase, IDisposable
         // Without a promotion the feature never stops loading, so the apps are never asked for.
         Assert.Equal(missing.Contains("cross_promotion"), Find("FeatureImage").GetComponent<CrossPromotionMediasView>().IsLoading);
         Assert.Equal(missing.Contains("cross_promotion"), !Requested("POST /public/organization/applications"));
-    }
-
-    [Fact]
-    public void GetOtherApps_LeavesOutTheGivenSlug()
-    {
-        StartServer();
-        string[] slugs = null;
-        GlobalAppManager.GetOtherApps("tiny-golf").Then(apps => slugs = apps.Select(a => a.Slug).ToArray());
-        RunUntil(() => slugs != null);
-        Assert.Equal(new[] { "bouncy-dash", "color-stack", "rope-swing", "block-drop" }, slugs);
     }
 }

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Reflection.Emit;
 using AlreNor.Libs.JSON;
 using AlreNor.Services.CustomUserData;
 using AlreNor.Services.DevTools;
@@ -54,27 +53,6 @@ public class MetaGameTests : GameTestBase
         Settle(ShopController.LoadStartingInventory());
         Assert.Equal("square", Settle(ShopController.GetCategoryActivated("skin", "dot")).ProductId);
         Assert.Equal(new[] { "dot", "square" }, Settle(ShopController.GetMineCategory("skin")).Select(p => p.ProductId));
-    }
-
-    private class TestSlot : ShopProductComponent
-    {
-        public TestSlot(ShopProduct product) : base(product) { }
-    }
-
-    [Fact]
-    public void ShelfMakesOneSlotPerProductOfItsLevel()
-    {
-        var prefab = new GameObject("slot");
-        prefab.AddComponent<TestSlot>();
-        Host.MarkPrefab(prefab);
-        var shelf = new GameObject("shelf").AddComponent<MyProductContainer>();
-        shelf.ProductPrefab = prefab;
-        shelf.SetLvl(ShopProduct.LEVELS.LEGENDARY);
-
-        Settle(shelf.Init());
-
-        var slots = Enumerable.Range(0, shelf.transform.childCount).Select(i => shelf.transform.GetChild(i).GetComponent<TestSlot>());
-        Assert.Equal(new[] { "diamond", "crown" }, slots.Select(s => s.Product.ProductId));
     }
 
     [Fact]

@@ -1,18 +1,15 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Threading;
 using AlreNor.Libs.JSON;
 using AlreNor.Services.DevTools;
 using AlreNor.Services.DevTools.Cache;
 using AlreNor.Services.DevTools.Logger;
 using AlreNor.Services.DevTools.Request;
 using AlreNor.Services.GamingCloud;
-using RSG;
 using StandIn;
 using Xunit;
 
