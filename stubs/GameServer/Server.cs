@@ -53,8 +53,9 @@ namespace GameServer
                 HttpListenerContext context;
                 try { context = await listener.GetContextAsync(); }
                 catch (Exception e) when (e is HttpListenerException || e is ObjectDisposedException) { return; }
+                // A request the listener already answered itself (e.g. 411 for a POST without a length) has a closed response.
                 try { Answer(context); }
-                catch (Exception e) when (e is HttpListenerException || e is IOException) { }
+                catch (Exception e) when (e is HttpListenerException || e is IOException || e is ObjectDisposedException) { }
             }
         }
 

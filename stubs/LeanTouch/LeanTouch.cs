@@ -24,13 +24,13 @@ namespace Lean.Touch
 
     public class LeanFinger
     {
-        public LeanFinger(Vector2 screenPosition, bool isOverGui)
+        internal LeanFinger(Vector2 screenPosition, bool isOverGui)
         {
             ScreenPosition = screenPosition;
             IsOverGui = isOverGui;
         }
 
-        public Vector2 ScreenPosition { get; }
+        internal Vector2 ScreenPosition { get; }
 
         /// <summary>Whether the finger touched a GUI element.</summary>
         public bool IsOverGui { get; }

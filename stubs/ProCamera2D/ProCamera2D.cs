@@ -46,8 +46,6 @@ namespace Com.LuisPedroFonseca.ProCamera2D
         public float RightBoundary;
         public bool UseBottomBoundary;
         public float BottomBoundary;
-        public bool UseTopBoundary;
-        public float TopBoundary;
 
         internal void Clamp(Camera camera)
         {
@@ -55,7 +53,7 @@ namespace Com.LuisPedroFonseca.ProCamera2D
             float halfWidth = camera != null ? halfHeight * camera.aspect : 0f;
             Vector3 position = transform.position;
             position.x = Limit(position.x, halfWidth, UseLeftBoundary, LeftBoundary, UseRightBoundary, RightBoundary);
-            position.y = Limit(position.y, halfHeight, UseBottomBoundary, BottomBoundary, UseTopBoundary, TopBoundary);
+            position.y = Limit(position.y, halfHeight, UseBottomBoundary, BottomBoundary, false, 0);
             transform.position = position;
         }
 

@@ -9,7 +9,7 @@ namespace RSG
 
     public class ExceptionEventArgs : EventArgs
     {
-        public ExceptionEventArgs(Exception exception) { Exception = exception; }
+        internal ExceptionEventArgs(Exception exception) { Exception = exception; }
         public Exception Exception { get; }
     }
 
@@ -18,7 +18,6 @@ namespace RSG
         IPromise Then(Action onResolved);
         IPromise Catch(Action<Exception> onRejected);
         IPromise Finally(Action onComplete);
-        void Done();
     }
 
     public interface IPromise<PromisedT>
@@ -30,15 +29,12 @@ namespace RSG
         IPromise Catch(Action<Exception> onRejected);
         IPromise<PromisedT> Catch(Func<Exception, PromisedT> onRejected);
         IPromise<PromisedT> Catch(Func<Exception, IPromise<PromisedT>> onRejected);
-        IPromise<PromisedT> Finally(Action onComplete);
-        void Done();
     }
 
     /// <summary>State, waiting handlers and unhandled-rejection reporting shared by both promise kinds.</summary>
     public abstract class PromiseBase
     {
         private List<Action> _waiting = new List<Action>();
-        private bool _reported;
         // True while the promise is being made (resolver, or handlers run at once on a settled parent):
         // one born rejected is a value handed to its caller, who may still attach a handler.
         private bool _settingUp;
@@ -55,26 +51,12 @@ namespace RSG
             CurState = state;
             List<Action> handlers = _waiting;
             _waiting = null;
-            if (state == PromiseState.Rejected && handlers.Count == 0 && !_settingUp) Report();
+            if (state == PromiseState.Rejected && handlers.Count == 0 && !_settingUp) Promise.RaiseUnhandled(this, error);
             foreach (Action handler in handlers) handler();
         }
 
-        private void Report()
-        {
-            if (_reported) return;
-            _reported = true;
-            Promise.RaiseUnhandled(this, _error);
-        }
-
-        /// <summary>Ends a chain: a rejection that reaches it is reported as unhandled.</summary>
-        public void Done()
-        {
-            if (CurState == PromiseState.Pending) _waiting.Add(Done);
-            else if (CurState == PromiseState.Rejected) Report();
-        }
-
         /// <summary>Runs one of the handlers once this promise settles; a handler that throws rejects the child.</summary>
-        protected ChildT Link<ChildT>(ChildT child, Action onResolved, Action<Exception> onRejected) where ChildT : PromiseBase
+        private protected ChildT Link<ChildT>(ChildT child, Action onResolved, Action<Exception> onRejected) where ChildT : PromiseBase
         {
             Action run = () =>
             {
@@ -109,8 +91,6 @@ namespace RSG
 
         public Promise() { }
 
-        public Promise(Action<Action, Action<Exception>> resolver) => Run(() => resolver(Resolve, Reject));
-
         public void Resolve() => Settle(PromiseState.Resolved, null);
 
         public void Reject(Exception ex) => Settle(PromiseState.Rejected, ex);
@@ -143,26 +123,6 @@ namespace RSG
             return promise;
         }
 
-        public static IPromise Rejected(Exception ex) => new Promise((resolve, reject) => reject(ex));
-
-        public static IPromise All(params IPromise[] promises) => All((IEnumerable<IPromise>)promises);
-
-        /// <summary>Resolves once every promise has resolved (at once for none); rejects with the first rejection.</summary>
-        public static IPromise All(IEnumerable<IPromise> promises)
-        {
-            var all = new Promise();
-            List<IPromise> list = promises.ToList();
-            int left = list.Count;
-            if (left == 0) all.Resolve();
-            all.Run(() =>
-            {
-                foreach (IPromise promise in list)
-                    promise.Then(() => { if (--left == 0 && all.CurState == PromiseState.Pending) all.Resolve(); })
-                        .Catch(ex => { if (all.CurState == PromiseState.Pending) all.Reject(ex); });
-            });
-            return all;
-        }
-
         internal static void RaiseUnhandled(object sender, Exception ex) =>
             UnhandledException?.Invoke(sender, new ExceptionEventArgs(ex));
     }
@@ -173,7 +133,7 @@ namespace RSG
 
         public Promise() { }
 
-        public Promise(Action<Action<PromisedT>, Action<Exception>> resolver) => Run(() => resolver(Resolve, Reject));
+        internal Promise(Action<Action<PromisedT>, Action<Exception>> resolver) => Run(() => resolver(Resolve, Reject));
 
         public void Resolve(PromisedT value)
         {
@@ -226,12 +186,6 @@ namespace RSG
         {
             var child = new Promise<PromisedT>();
             return Link(child, () => child.Resolve(_value), ex => child.Adopt(onRejected(ex)));
-        }
-
-        public IPromise<PromisedT> Finally(Action onComplete)
-        {
-            var child = new Promise<PromisedT>();
-            return Link(child, () => { onComplete(); child.Resolve(_value); }, ex => { onComplete(); child.Reject(ex); });
         }
 
         public static IPromise<PromisedT> Resolved(PromisedT promisedValue)

@@ -8,7 +8,7 @@ using UnityEngine.UI;
 namespace StandIn
 {
     /// <summary>The one finger the host moves; the touch stand-in reads it each frame.</summary>
-    public sealed class FingerState
+    internal sealed class FingerState
     {
         public Vector2 ScreenPosition;
         public bool WentDown, IsDown, WentUp, OverGui;
@@ -20,7 +20,7 @@ namespace StandIn
         internal static HashSet<KeyCode> PressedKeys = new(), KeysThisFrame = new();
         static string dataPath;
 
-        public static FingerState Fingers { get; private set; } = new FingerState();
+        internal static FingerState Fingers { get; private set; } = new FingerState();
         public static string LastLoadedScene { get; internal set; }
         internal static string DataPath => dataPath ??= NewDataFolder();
 
@@ -42,7 +42,6 @@ namespace StandIn
             LastLoadedScene = null;
             Time.Reset();
             PlayerPrefs.Unload();
-            Screen.width = 1080; Screen.height = 1920;
             Application.Reset();
         }
 
@@ -59,7 +58,6 @@ namespace StandIn
         /// <summary>Input.GetKeyDown(key) is true during the next frame.</summary>
         public static void PressKey(KeyCode key) => PressedKeys.Add(key);
 
-        public static void SetScreen(int width, int height) { Screen.width = width; Screen.height = height; }
         public static void SetInternetReachability(NetworkReachability reachability) => Application.internetReachability = reachability;
         public static void SetStreamingAssetsPath(string path) => Application.streamingAssetsPath = path;
         /// <summary>Keeps the data (persistentDataPath) in that folder, so that a later run finds it.</summary>

@@ -14,13 +14,12 @@ namespace UnityEngine
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float deltaTime => inFixedStep ? fixedDeltaTime : _deltaTime;
         public static float unscaledDeltaTime { get; private set; }
-        public static float time { get; private set; }
-        public static float unscaledTime { get; private set; }
+        internal static float time;
         public static float realtimeSinceStartup { get; private set; }
 
         internal static void Reset()
         {
-            timeScale = 1; fixedDeltaTime = 0.02f; _deltaTime = unscaledDeltaTime = time = unscaledTime = realtimeSinceStartup = fixedTimeDone = 0;
+            timeScale = 1; fixedDeltaTime = 0.02f; _deltaTime = unscaledDeltaTime = time = realtimeSinceStartup = fixedTimeDone = 0;
             inFixedStep = false;
         }
 
@@ -29,7 +28,6 @@ namespace UnityEngine
             unscaledDeltaTime = seconds;
             _deltaTime = seconds * timeScale;
             time += _deltaTime;
-            unscaledTime += seconds;
             realtimeSinceStartup += seconds;
         }
 
@@ -57,25 +55,23 @@ namespace UnityEngine
     /// <summary>Unscaled wait; it starts when yielded, so one instance can be yielded again.</summary>
     public sealed class WaitForSecondsRealtime : YieldInstruction
     {
-        public float waitTime { get; set; }
-        public WaitForSecondsRealtime(float time) => waitTime = time;
+        internal readonly float seconds;
+        public WaitForSecondsRealtime(float time) => seconds = time;
     }
 
     public class AsyncOperation : YieldInstruction
     {
-        public bool isDone { get; internal set; }
-        internal void Complete() => isDone = true;
+        internal bool isDone;
     }
 
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour owner;
-        internal readonly IEnumerator routine;
         readonly Stack<IEnumerator> stack = new();
         Func<bool> ready;
         internal bool done;
 
-        internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; this.routine = routine; stack.Push(routine); }
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; stack.Push(routine); }
 
         List<Coroutine> waiters;
 
@@ -114,7 +110,7 @@ namespace UnityEngine
                 {
                     case IEnumerator nested: stack.Push(nested); continue;
                     case WaitForSeconds w: { float at = Time.time + w.seconds; ready = () => Engine.FrameCount > frame && Time.time >= at - 1e-5f; break; }
-                    case WaitForSecondsRealtime w: { float at = Time.realtimeSinceStartup + w.waitTime; ready = () => Engine.FrameCount > frame && Time.realtimeSinceStartup >= at - 1e-5f; break; }
+                    case WaitForSecondsRealtime w: { float at = Time.realtimeSinceStartup + w.seconds; ready = () => Engine.FrameCount > frame && Time.realtimeSinceStartup >= at - 1e-5f; break; }
                     case Coroutine c: (c.waiters ??= new()).Add(this); ready = () => c.done; break;
                     case AsyncOperation op: ready = () => op.isDone; break;
                     default: ready = () => Engine.FrameCount > frame; break;

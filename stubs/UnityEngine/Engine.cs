@@ -129,7 +129,7 @@ namespace UnityEngine
                 foreach (var o in batch) DestroyNow(o);
             }
             var loads = SceneLoads.ToArray(); SceneLoads.Clear();
-            foreach (var (name, op) in loads) { LoadScene(name); op.Complete(); }
+            foreach (var (name, op) in loads) { LoadScene(name); op.isDone = true; }
         }
 
         static void ForEachLive(Action<MonoBehaviour> act)
@@ -220,7 +220,7 @@ namespace UnityEngine
 
         static GameObject CopyTree(GameObject src, Dictionary<Object, Object> map)
         {
-            var go = new GameObject(src.name) { tag = src.tag, layer = src.layer, selfActive = src.selfActive };
+            var go = new GameObject(src.name) { tag = src.tag, selfActive = src.selfActive };
             map[src] = go;
             foreach (var c in src.components)
             {
@@ -228,6 +228,7 @@ namespace UnityEngine
                 {
                     if (t.GetType() != typeof(Transform)) go.AddComponent(t.GetType());
                     go.tr.localPosition = t.localPosition; go.tr.localRotation = t.localRotation; go.tr.localScale = t.localScale;
+                    if (t is RectTransform rt) ((RectTransform)go.tr).sizeDelta = rt.sizeDelta;
                     map[t] = go.tr;
                 }
                 else { var n = (Component)Create(c.GetType(), go); go.components.Add(n); map[c] = n; }

@@ -12,10 +12,10 @@ namespace UnityEngine
         public static void Log(object message) => Console.WriteLine(message);
         public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
         public static void LogError(object message) => Console.WriteLine("Error: " + message);
-        public static void LogException(Exception exception) => Console.WriteLine("Exception: " + exception);
+        internal static void LogException(Exception exception) => Console.WriteLine("Exception: " + exception);
     }
 
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork = 2 }
 
     public static class Application
     {
@@ -24,7 +24,6 @@ namespace UnityEngine
         public static NetworkReachability internetReachability { get; internal set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         /// <summary>The last URL given to OpenURL.</summary>
         public static string LastOpenedURL { get; private set; }
-        public static bool isEditor => false;
         public static string streamingAssetsPath
         {
             get => _streamingAssetsPath ?? Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
@@ -72,7 +71,7 @@ namespace UnityEngine
         }
     }
 
-    public enum KeyCode { None = 0, Escape = 27 }
+    public enum KeyCode { Escape = 27 }
 
     public static class Input
     {
@@ -91,18 +90,18 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0;
+        internal readonly Type m_Type0;
         public RequireComponent(Type requiredComponent) => m_Type0 = requiredComponent;
     }
 }
 
 namespace UnityEngine.Serialization
 {
+    /// <summary>Names a field's former name for the engine's deserialiser; nothing is deserialised here.</summary>
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class FormerlySerializedAsAttribute : Attribute
     {
-        public string oldName { get; }
-        public FormerlySerializedAsAttribute(string oldName) => this.oldName = oldName;
+        public FormerlySerializedAsAttribute(string oldName) { }
     }
 }
 

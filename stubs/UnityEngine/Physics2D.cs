@@ -7,22 +7,19 @@ namespace UnityEngine
     public class Rigidbody2D : Component
     {
         public Vector2 velocity { get; set; }
-        public float gravityScale { get; set; } = 1;
         public bool isKinematic { get; set; }
     }
 
     public class Collider2D : Behaviour
     {
         public bool isTrigger { get; set; }
-        public Vector2 offset { get; set; }
         internal virtual Vector2 LocalSize => Vector2.zero;
         internal Bounds bounds
         {
             get
             {
                 Vector3 s = transform.lossyScale, p = transform.position;
-                return new Bounds(new Vector3(p.x + offset.x * s.x, p.y + offset.y * s.y, p.z),
-                                  new Vector3(Mathf.Abs(LocalSize.x * s.x), Mathf.Abs(LocalSize.y * s.y), 0));
+                return new Bounds(p, new Vector3(Mathf.Abs(LocalSize.x * s.x), Mathf.Abs(LocalSize.y * s.y), 0));
             }
         }
     }
@@ -45,12 +42,11 @@ namespace UnityEngine
     public class Collision2D
     {
         public GameObject gameObject { get; internal set; }
-        public Collider2D collider { get; internal set; }
     }
 
-    public static class Physics2D
+    internal static class Physics2D
     {
-        public static Vector2 gravity { get; set; } = new Vector2(0, -9.81f);
+        static readonly Vector2 gravity = new Vector2(0, -9.81f);
         static HashSet<(Collider2D, Collider2D)> touching = new();
 
         static bool Usable(Collider2D c) => c && c.enabled && c.gameObject.Live && c.gameObject.activeInHierarchy;
@@ -61,7 +57,7 @@ namespace UnityEngine
             var bodies = Engine.Objects.Where(g => g.Live && g.activeInHierarchy).SelectMany(g => g.GetComponents<Rigidbody2D>()).ToList();
             foreach (var rb in bodies)
             {
-                if (!rb.isKinematic) rb.velocity += gravity * rb.gravityScale * dt;
+                if (!rb.isKinematic) rb.velocity += gravity * dt;
                 rb.transform.position += (Vector3)(rb.velocity * dt);
             }
             var colliders = Engine.Objects.Where(g => g.Live && g.activeInHierarchy).SelectMany(g => g.GetComponents<Collider2D>()).Where(Usable).ToList();
@@ -85,8 +81,8 @@ namespace UnityEngine
                             Engine.SendToObject(b.gameObject, "OnTriggerEnter2D", a);
                             continue;
                         }
-                        Engine.SendToObject(a.gameObject, "OnCollisionEnter2D", new Collision2D { gameObject = b.gameObject, collider = b });
-                        Engine.SendToObject(b.gameObject, "OnCollisionEnter2D", new Collision2D { gameObject = a.gameObject, collider = a });
+                        Engine.SendToObject(a.gameObject, "OnCollisionEnter2D", new Collision2D { gameObject = b.gameObject });
+                        Engine.SendToObject(b.gameObject, "OnCollisionEnter2D", new Collision2D { gameObject = a.gameObject });
                     }
             // pushed-out bodies stay in touch while they rest against each other
             touching = new HashSet<(Collider2D, Collider2D)>(now.Concat(touching.Where(k => Usable(k.Item1) && Usable(k.Item2) && Overlap(Grow(k.Item1.bounds), k.Item2.bounds, out _))));

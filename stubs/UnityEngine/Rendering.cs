@@ -6,22 +6,19 @@ namespace UnityEngine
 {
     public static class Screen
     {
-        public static int width { get; internal set; } = 1080;
-        public static int height { get; internal set; } = 1920;
+        public static int width { get; } = 1080;
+        public static int height { get; } = 1920;
     }
 
     public class Camera : Behaviour
     {
         public float orthographicSize { get; set; } = 5;
-        public bool orthographic { get; set; } = true;
-        public float aspect => (float)Screen.width / Screen.height;
+        internal float aspect => (float)Screen.width / Screen.height;
 
         internal static Camera[] Enabled => Engine.Objects.Where(g => g.Live && g.activeInHierarchy)
             .SelectMany(g => g.GetComponents<Camera>()).Where(c => c.enabled).ToArray();
-        /// <summary>The first enabled camera tagged MainCamera, else the first enabled camera.</summary>
-        public static Camera main { get { var all = Enabled; return all.FirstOrDefault(c => c.CompareTag("MainCamera")) ?? all.FirstOrDefault(); } }
 
-        public Vector3 ScreenToWorldPoint(Vector3 p)
+        internal Vector3 ScreenToWorldPoint(Vector3 p)
         {
             var c = transform.position;
             return new Vector3(c.x + (p.x / Screen.width - 0.5f) * 2 * orthographicSize * aspect,
@@ -73,9 +70,7 @@ namespace UnityEngine
     public class SpriteRenderer : Component
     {
         public Sprite sprite { get; set; }
-        public Color color { get; set; } = Color.white;
-        public bool enabled { get; set; } = true;
-        public bool isVisible { get; private set; }
+        bool visible;
 
         /// <summary>After LateUpdate: visible when inside an enabled camera's view; visible to not sends OnBecameInvisible.</summary>
         internal static void UpdateVisibility()
@@ -84,10 +79,10 @@ namespace UnityEngine
             foreach (var go in Engine.Objects.ToArray())
                 foreach (var r in go.GetComponents<SpriteRenderer>())
                 {
-                    bool live = go.Live && go.activeInHierarchy && r.enabled;
+                    bool live = go.Live && go.activeInHierarchy;
                     bool now = live && cameras.Any(c => c.Sees(r.transform.position));
-                    bool was = r.isVisible;
-                    r.isVisible = now;
+                    bool was = r.visible;
+                    r.visible = now;
                     if (was && !now && live) Engine.SendToObject(go, "OnBecameInvisible");
                 }
         }
@@ -95,7 +90,7 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
+        internal bool isPlaying;
         public void Play() => isPlaying = true;
         public void Stop() => isPlaying = false;
     }
@@ -103,7 +98,7 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         /// <summary>The last state played or trigger set.</summary>
-        public string LastState { get; private set; }
+        internal string LastState;
         public void SetTrigger(string name) => LastState = name;
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => LastState = stateName;
     }

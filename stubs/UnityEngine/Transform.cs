@@ -18,9 +18,8 @@ namespace UnityEngine
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
-        public Transform Find(string name) { foreach (var c in children) if (c.name == name) return c; return null; }
 
-        public Vector3 lossyScale => _parent is null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale);
+        internal Vector3 lossyScale => _parent is null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale);
         public Vector3 position
         {
             get => _parent is null ? localPosition : _parent.position + Vector3.Scale(_parent.lossyScale, localPosition);
@@ -32,7 +31,6 @@ namespace UnityEngine
             set => localRotation = _parent is null ? value : Quaternion.Inverse(_parent.rotation) * value;
         }
 
-        public void SetParent(Transform parent) => SetParent(parent, true);
         public void SetParent(Transform parent, bool worldPositionStays)
         {
             if (parent == _parent) return;
@@ -48,8 +46,7 @@ namespace UnityEngine
             Engine.RefreshTree(gameObject);
         }
 
-        public void Rotate(Vector3 eulers) => localRotation *= Quaternion.Euler(eulers);
-        public void Rotate(float xAngle, float yAngle, float zAngle) => Rotate(new Vector3(xAngle, yAngle, zAngle));
+        public void Rotate(float xAngle, float yAngle, float zAngle) => localRotation *= Quaternion.Euler(xAngle, yAngle, zAngle);
 
         // A RectTransform added to an object takes the place of its Transform.
         internal void ReplaceWith(Transform t)

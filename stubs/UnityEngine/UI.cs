@@ -23,9 +23,7 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> listeners = new();
         public void AddListener(UnityAction call) => listeners.Add(call);
-        public void RemoveListener(UnityAction call) => listeners.Remove(call);
-        public void RemoveAllListeners() => listeners.Clear();
-        public void Invoke() { foreach (var call in listeners.ToArray()) call(); }
+        internal void Invoke() { foreach (var call in listeners.ToArray()) call(); }
     }
 }
 
@@ -47,10 +45,7 @@ namespace UnityEngine.UI
         public string text { get; set; } = "";
     }
 
-    public class RawImage : Graphic
-    {
-        public Texture texture { get; set; }
-    }
+    public class RawImage : Graphic { }
 
     public class Button : Behaviour
     {
@@ -69,11 +64,11 @@ namespace UnityEngine.UI
 
 namespace UnityEngine.Video
 {
-    public enum VideoSource { VideoClip, Url }
-    public enum VideoAspectRatio { NoScaling, FitVertically, FitHorizontally, FitInside, FitOutside, Stretch }
-    public enum VideoAudioOutputMode { None, AudioSource, Direct, APIOnly }
+    public enum VideoSource { Url = 1 }
+    public enum VideoAspectRatio { Stretch = 5 }
+    public enum VideoAudioOutputMode { Direct = 2 }
 
-    /// <summary>Keeps what it is given; no video is decoded: Prepare makes it prepared, Play plays it (preparing first).</summary>
+    /// <summary>Keeps what it is given; no video is decoded: Prepare makes a player with a URL prepared, Play plays it (preparing first).</summary>
     public class VideoPlayer : Behaviour
     {
         readonly Dictionary<ushort, bool> mutedTracks = new();
@@ -84,11 +79,9 @@ namespace UnityEngine.Video
         public VideoAspectRatio aspectRatio { get; set; }
         public VideoAudioOutputMode audioOutputMode { get; set; }
         public RenderTexture targetTexture { get; set; }
-        public bool isPrepared { get; private set; }
-        public bool isPlaying { get; private set; }
-        public bool GetDirectAudioMute(ushort trackIndex) => mutedTracks.TryGetValue(trackIndex, out var m) && m;
+        internal bool isPrepared, isPlaying;
         public void SetDirectAudioMute(ushort trackIndex, bool mute) => mutedTracks[trackIndex] = mute;
-        public void Prepare() => isPrepared = !string.IsNullOrEmpty(url) || source == VideoSource.VideoClip;
+        public void Prepare() => isPrepared = !string.IsNullOrEmpty(url);
         public void Play() { Prepare(); isPlaying = isPrepared; }
         public void Stop() { isPlaying = false; isPrepared = false; }
     }
