@@ -43,7 +43,6 @@ namespace AlreNor.Libs.JSON
         public JSONObject AsObject => this as JSONObject;
         public string AsString => Value;
         public virtual double AsDouble => double.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out double d) ? d : 0;
-        public float AsFloat => (float)AsDouble;
         public int AsInt => int.TryParse(Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out int i) ? i : (int)AsDouble;
         public long AsLong => long.TryParse(Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out long l) ? l : (long)AsDouble;
         public virtual bool AsBool => bool.TryParse(Value, out bool b) ? b : !string.IsNullOrEmpty(Value);
@@ -105,11 +104,8 @@ namespace AlreNor.Libs.JSON
         public static implicit operator JSONNode(int n) => new JSONNumber(n);
         public static implicit operator int(JSONNode d) => d == null ? 0 : d.AsInt;
         public static implicit operator JSONNode(long n) => new JSONNumber(n);
-        public static implicit operator long(JSONNode d) => d == null ? 0 : d.AsLong;
         public static implicit operator JSONNode(double n) => new JSONNumber(n);
         public static implicit operator double(JSONNode d) => d == null ? 0 : d.AsDouble;
-        public static implicit operator JSONNode(float n) => new JSONNumber(n);
-        public static implicit operator float(JSONNode d) => d == null ? 0 : d.AsFloat;
         public static implicit operator JSONNode(bool b) => new JSONBool(b);
         public static implicit operator bool(JSONNode d) => d != null && d.AsBool;
     }

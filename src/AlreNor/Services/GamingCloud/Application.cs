@@ -6,8 +6,8 @@ namespace AlreNor.Services.GamingCloud
     /// <summary>An application of the organization, with the configuration of its modules.</summary>
     public class Application : JSONBasedClass
     {
-        public string Name { get; private set; }
-        public string Slug { get; private set; }
+        private string Name { get; set; }
+        private string Slug { get; set; }
         public string IconURL { get; private set; }
         public JSONObject ModulesConfig { get; private set; }
 

@@ -23,8 +23,8 @@ namespace AlreNor.Services.DevTools.Cache
         }
 
         public JSONArray Data { get; private set; }
-        public long Duration { get; private set; }
-        public double Timestamp { get; private set; }
+        private long Duration { get; }
+        private double Timestamp { get; }
 
         public bool IsValid()
         {

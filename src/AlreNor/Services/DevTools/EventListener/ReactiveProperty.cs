@@ -11,7 +11,7 @@ namespace AlreNor.Services.DevTools.EventListener
     {
         private readonly List<ActionDef<T>> _subscriptions = new List<ActionDef<T>>();
 
-        public T Value { get; private set; }
+        private T Value { get; set; }
 
         public ActionDef<T> Subscribe(Action<T, T> action, Func<T, T, bool> filter = null)
         {

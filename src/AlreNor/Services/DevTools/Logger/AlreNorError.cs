@@ -2,16 +2,15 @@ using System;
 
 namespace AlreNor.Services.DevTools.Logger
 {
-    /// <summary>Why a request failed: an HTTP status the server answered with, or a reason of the SDK's own.</summary>
+    /// <summary>
+    /// Why a request failed: the HTTP status the server answered with (a status not named here
+    /// keeps its number), or a reason of the SDK's own.
+    /// </summary>
     public enum ERROR_STATUS
     {
         UNKNOWN_ERROR = -1,
         NO_CONNECTION = 0,
-        BAD_REQUEST = 400,
-        UNAUTHORIZED = 401,
-        FORBIDDEN = 403,
-        NOT_FOUND = 404,
-        SERVER_ERROR = 500
+        NOT_FOUND = 404
     }
 
     public class AlreNorError : Exception

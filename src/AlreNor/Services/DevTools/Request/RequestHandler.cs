@@ -51,17 +51,17 @@ namespace AlreNor.Services.DevTools.Request
         public static IPromise<APIResponse> Post(string route, JSONObject parameters = null, bool needSDKInitialized = true,
             FormFile file = null)
         {
-            return Send(route, parameters, true, null, needSDKInitialized, file);
+            return Send(route, parameters, true, null, needSDKInitialized);
         }
 
         public static IPromise<APIResponse> PostAsAdmin(string route, JSONObject parameters = null, bool useAppSlug = true,
             bool needSDKInitialized = true, FormFile file = null)
         {
-            return Send(route, parameters, useAppSlug, new MemberSession().Token, needSDKInitialized, file);
+            return Send(route, parameters, useAppSlug, new MemberSession().Token, needSDKInitialized);
         }
 
         private static IPromise<APIResponse> Send(string route, JSONObject parameters, bool useAppSlug, string token,
-            bool needSDKInitialized, FormFile file)
+            bool needSDKInitialized)
         {
             // The SDK counts as initialized once settings.json names the app.
             if (needSDKInitialized && string.IsNullOrEmpty(AppSlug))
@@ -72,10 +72,9 @@ namespace AlreNor.Services.DevTools.Request
             JSONObject body = parameters == null ? new JSONObject() : JSON.Parse(parameters.ToString()).AsObject;
             if (useAppSlug) body["app_slug"] = AppSlug;
 
-            HttpContent json = new StringContent(body.ToString(), Encoding.UTF8, "application/json");
             HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, ApiUrl.TrimEnd('/') + "/" + route.TrimStart('/'))
             {
-                Content = file == null ? json : new MultipartFormDataContent {{json, "data"}, {new ByteArrayContent(file.Content), file.FieldName, file.FileName}}
+                Content = new StringContent(body.ToString(), Encoding.UTF8, "application/json")
             };
             if (token != null) request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token);
 
@@ -86,7 +85,7 @@ namespace AlreNor.Services.DevTools.Request
     /// <summary>A server answer; Data is its "data" object.</summary>
     public class APIResponse
     {
-        public APIResponse(JSONNode answer)
+        internal APIResponse(JSONNode answer)
         {
             Data = answer["data"].AsObject;
         }
@@ -94,18 +93,11 @@ namespace AlreNor.Services.DevTools.Request
         public JSONObject Data { get; private set; }
     }
 
-    /// <summary>A file sent along with a request, as a multipart form part.</summary>
+    /// <summary>
+    /// A file to send along with a request. The game never sends one (its callers only pass null
+    /// on), so it carries nothing and the requests ignore it.
+    /// </summary>
     public class FormFile
     {
-        public FormFile(string fieldName, string fileName, byte[] content)
-        {
-            FieldName = fieldName;
-            FileName = fileName;
-            Content = content;
-        }
-
-        public string FieldName { get; private set; }
-        public string FileName { get; private set; }
-        public byte[] Content { get; private set; }
     }
 }

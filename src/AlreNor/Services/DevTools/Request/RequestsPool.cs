@@ -22,7 +22,7 @@ namespace AlreNor.Services.DevTools.Request
             _adminUse = adminUse;
         }
 
-        public IPromise<APIResponse> Send()
+        internal IPromise<APIResponse> Send()
         {
             return _adminUse ? RequestHandler.PostAsAdmin(_route, _parameters, _useAppSlug, false) : RequestHandler.Post(_route, _parameters);
         }

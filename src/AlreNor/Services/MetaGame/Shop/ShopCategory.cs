@@ -12,7 +12,7 @@ namespace AlreNor.Services.MetaGame.Shop
     public class ShopCategory : JSONBasedClass
     {
         public string Id { get; private set; }
-        public string ProductType { get; private set; }
+        private string ProductType { get; set; }
         public Dictionary<string, ShopProduct> Products { get; } = new Dictionary<string, ShopProduct>();
 
         public IEnumerable<ShopProduct> GetOrderedProducts() => Products.Values.OrderBy(product => product.Level);

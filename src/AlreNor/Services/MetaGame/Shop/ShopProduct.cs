@@ -29,7 +29,7 @@ namespace AlreNor.Services.MetaGame.Shop
         public string Name { get; private set; }
         public string CategoryId { get; private set; }
         public int Level { get; private set; }
-        public string Icon { get; private set; }
+        private string Icon { get; set; }
         public bool Starting { get; private set; }
 
         public int Quantity => ShopController.GetRef(CategoryId, ProductId)?.Quantity ?? 0;
