@@ -23,6 +23,7 @@ namespace AlreNor.Services.MetaGame.CrossPromotion
 
         public override void Init(JSONObject json)
         {
+            base.Init(json);
             Name = json["name"];
             Links = new CrossPromotionLinks(json["links"].AsObject);
             ImpressionTrackingLinks = new CrossPromotionLinks(json["impression_tracking_links"].AsObject);

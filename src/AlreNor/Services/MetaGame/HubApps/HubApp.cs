@@ -14,6 +14,7 @@ namespace AlreNor.Services.MetaGame.HubApps
 
         public override void Init(JSONObject json)
         {
+            base.Init(json);
             Name = json["name"];
             Slug = json["slug"];
             IconURL = json["icon_url"];
