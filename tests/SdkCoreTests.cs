@@ -116,7 +116,7 @@ public class SdkCoreTests : GameTestBase
         Assert.Equal(1733000000123L, JSON.Parse(obj.ToString())["big"].AsLong);
         Assert.True(obj["n"] == "one");
         Assert.Equal("one", obj.Remove("n").Value);
-        Assert.False(obj.HasKey("n"));
+        Assert.False(obj.Has("n"));
     }
 
     [Fact]

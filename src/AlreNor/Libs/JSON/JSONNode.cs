@@ -37,7 +37,6 @@ namespace AlreNor.Libs.JSON
 
         public virtual JSONNode Remove(string key) => null;
 
-        public bool HasKey(string key) => Keys.Contains(key);
 
         public JSONArray AsArray => this as JSONArray;
         public JSONObject AsObject => this as JSONObject;

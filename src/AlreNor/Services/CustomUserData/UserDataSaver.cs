@@ -29,7 +29,7 @@ namespace AlreNor.Services.CustomUserData
             return created;
         }
 
-        public static int GetInt(string key, int defaultValue) => Data.HasKey(key) ? Data[key].AsInt : defaultValue;
+        public static int GetInt(string key, int defaultValue) => Data.Has(key) ? Data[key].AsInt : defaultValue;
 
         public static void SetInt(string key, int value) => Data[key] = value;
 
