@@ -39,6 +39,13 @@ public class SdkCoreTests : GameTestBase
         Assert.True(DataCache.GetValue("short") == null);
         Assert.Equal("default", (string)DataCache.GetValue("short", "default"));
 
+        // forceReset reads the stored text again instead of the value in memory.
+        string stored = PlayerPrefs.GetString("coins");
+        DataCache.CacheValue("coins", 7);
+        PlayerPrefs.SetString("coins", stored);
+        Assert.Equal(7, (int)DataCache.GetValue("coins"));
+        Assert.Equal(42, (int)DataCache.GetValue("coins", null, true));
+
         DataCache.RemoveOne("coins");
         Assert.True(DataCache.GetValue("coins") == null);
         Assert.False(PlayerPrefs.HasKey("coins"));
@@ -70,6 +77,26 @@ public class SdkCoreTests : GameTestBase
         EventDispatcher.Trigger("score", 4);
         Assert.Equal(3, got.Count);
         Assert.Equal(-1, EventDispatcher.Unlisten("nothing", id));
+
+        // A listener of a base type gets values triggered with a derived type.
+        var seen = new List<object>();
+        EventDispatcher.Listen<object>(listener, "any", seen.Add);
+        EventDispatcher.Trigger("any", "text");
+        Assert.Equal(new object[] {"text"}, seen);
+
+        // The only listener of an event may unlisten itself while the event fires.
+        int once = 0, calls = 0;
+        once = EventDispatcher.Listen<int>(listener, "once", v => { calls++; EventDispatcher.Unlisten("once", once); });
+        EventDispatcher.Trigger("once", 1);
+        Assert.Equal(1, calls);
+
+        // A component listener runs its dispose callback when its object is destroyed.
+        var component = new GameObject("listener").AddComponent<ComponentListenerRef>();
+        bool disposed = false;
+        component.OnDisposeMethod = () => disposed = true;
+        UnityEngine.Object.Destroy(component.gameObject);
+        Host.RunFrame();
+        Assert.True(disposed && component.IsDisposed());
     }
 
     [Fact]

@@ -100,7 +100,14 @@ namespace AlreNor.Template.Shop {
 								_myShopController.DrawAllShopProductComponent(true);
 								_myShopController.IsChangingSkin = false;
 							}
-
+							// Also when every threshold was skipped or there is none.
+							_myShopController.IsChangingSkin = false;
+						})
+						.Catch(err =>
+						{
+							Debug.LogError(err);
+							_myShopController.DrawAllShopProductComponent(true);
+							_myShopController.IsChangingSkin = false;
 						});
 
 				}

@@ -13,6 +13,11 @@ namespace AlreNor.Services.DevTools.Cache {
     private static Dictionary<string, CachedData> _cacheData = new Dictionary<string, CachedData>();
     private static JSONArray _keysToRemove;
     /// <summary>
+    /// Guards the memory cache and the removal list, which callers on other threads and the
+    /// deferred main-thread writes both change.
+    /// </summary>
+    private static readonly object _lock = new object();
+    /// <summary>
     /// Static initializers run on whichever thread first touches this class, so the first use must
     /// come from the main thread for ExecuteOnMainThread to work as intended.
     /// </summary>
@@ -290,14 +295,16 @@ namespace AlreNor.Services.DevTools.Cache {
       // Duration is stored in milliseconds: the time is multiplied by the enum's numeric value, so
       // TIME_UNIT members are expected to hold their size in milliseconds. A negative time such as
       // the default -1 is scaled the same way, giving -1 * unit.
-      _cacheData[key] = new CachedData(array, time * (long)timeUnit, GetTimeStamp());
+      CachedData cachedData = new CachedData(array, time * (long)timeUnit, GetTimeStamp());
+      lock (_lock) _cacheData[key] = cachedData;
 
       // The memory entry above is updated at once on the calling thread, while the PlayerPrefs
       // writes run in this deferred action. A read right after caching from a background thread
-      // therefore sees the new value before it is on disk.
+      // therefore sees the new value before it is on disk. The action stores the value it was
+      // given, even if the memory cache was cleared in between.
       Action mainAction = (() => {
         // Add value to cache
-        StoreData(key, _cacheData[key].ToString());
+        StoreData(key, cachedData.ToString());
 
         // Store key if needed
         if (keepOnLogout == false && _keysToRemove.Contains(key) == false) {
@@ -329,42 +336,44 @@ namespace AlreNor.Services.DevTools.Cache {
       CheckIfInitialized();
       cachedData = null;
 
-      if (_cacheData.ContainsKey(key)) {
-        cachedData = _cacheData[key];
-        if (cachedData == null) {
-          RemoveOne(key);
-          return null;
+      lock (_lock) {
+        // forceReset skips the memory entry, so the value is read again from storage.
+        if (forceReset == false && _cacheData.ContainsKey(key)) {
+          cachedData = _cacheData[key];
+          if (cachedData == null) {
+            RemoveOne(key);
+            return null;
+          }
+
+          JSONNode temp;
+          // The valid payload is serialized and parsed again, so callers get a separate array and
+          // cannot change the cached copy by editing the result.
+          return cachedData.IsValid(out temp) ? JSON.Parse(temp.ToString()).AsArray : null;
         }
 
-        JSONNode temp;
-        // The valid payload is serialized and parsed again, so callers get a separate array and
-        // cannot change the cached copy by editing the result.
-        return cachedData.IsValid(out temp) ? JSON.Parse(temp.ToString()).AsArray : null;
+        if (HasDataKey(key) == false) return null;
+
+        String jsonString = GetData(key);
+        if (String.IsNullOrEmpty(jsonString)) return null;
+
+        try {
+          JSONObject parent = JSONNode.Parse(jsonString).AsObject;
+          cachedData = new CachedData(parent);
+          _cacheData[key] = cachedData;
+
+          JSONNode temp;
+          // Copied like the in-memory branch above, so editing the result leaves the cache as it is.
+          return _cacheData[key].IsValid(out temp) ? JSON.Parse(temp.ToString()).AsArray : null;
+        }
+        catch (Exception exception) {
+          Debug.LogError("Error : " + exception.Message);
+        }
+
+        // Reached only when parsing or loading threw. The broken stored entry is then deleted so
+        // later reads do not fail on it again.
+        RemoveOne(key);
+        return null;
       }
-
-      if (HasDataKey(key) == false) return null;
-
-      String jsonString = GetData(key);
-      if (String.IsNullOrEmpty(jsonString)) return null;
-
-      try {
-        JSONObject parent = JSONNode.Parse(jsonString).AsObject;
-        cachedData = new CachedData(parent);
-        _cacheData[key] = cachedData;
-
-        JSONNode temp;
-        // Unlike the in-memory branch above, this returns the node held inside the freshly loaded
-        // CachedData without copying it.
-        return _cacheData[key].IsValid(out temp) ? temp.AsArray : null;
-      }
-      catch (Exception exception) {
-        Debug.LogError("Error : " + exception.Message);
-      }
-
-      // Reached only when parsing or loading threw. The broken stored entry is then deleted so
-      // later reads do not fail on it again.
-      RemoveOne(key);
-      return null;
     }
 
     #endregion
@@ -376,7 +385,7 @@ namespace AlreNor.Services.DevTools.Cache {
     /// </summary>
     public static void ClearLists() {
       CheckIfInitialized();
-      _cacheData.Clear();
+      lock (_lock) _cacheData.Clear();
     }
 
     /// <summary>
@@ -385,15 +394,17 @@ namespace AlreNor.Services.DevTools.Cache {
     public static void RemoveAll() {
       CheckIfInitialized();
 
-      if (_keysToRemove == null || _keysToRemove.Count == 0) return;
-      // Goes backwards because each RemoveOne call removes its own key from this list while the
-      // loop is running.
-      for (int i = _keysToRemove.Count - 1; i >= 0; i--) {
-        try {
-          RemoveOne(_keysToRemove[i].AsString);
-        }
-        catch (Exception e) {
-          Debug.LogError(e.GetBaseException());
+      lock (_lock) {
+        if (_keysToRemove == null || _keysToRemove.Count == 0) return;
+        // Goes backwards because each RemoveOne call removes its own key from this list while the
+        // loop is running.
+        for (int i = _keysToRemove.Count - 1; i >= 0; i--) {
+          try {
+            RemoveOne(_keysToRemove[i].AsString);
+          }
+          catch (Exception e) {
+            Debug.LogError(e.GetBaseException());
+          }
         }
       }
     }
@@ -405,31 +416,33 @@ namespace AlreNor.Services.DevTools.Cache {
     public static void RemoveOne(string key) {
       CheckIfInitialized();
 
-      // Keys that are only in memory and not yet in PlayerPrefs return here and are left in both
-      // the memory cache and the removal list.
-      if (HasDataKey(key) == false) return;
+      lock (_lock) {
+        // Keys that are only in memory and not yet in PlayerPrefs return here and are left in both
+        // the memory cache and the removal list.
+        if (HasDataKey(key) == false) return;
 
-      for (int i = _keysToRemove.Count - 1; i >= 0; i--) {
-        try {
-          if (_keysToRemove[i].AsString.Equals(key) == false) continue;
-          // Only the first match is removed. CacheJSONArray adds a key only when it is absent, so
-          // no duplicates are expected.
-          _keysToRemove.Remove(i);
-          break;
+        for (int i = _keysToRemove.Count - 1; i >= 0; i--) {
+          try {
+            if (_keysToRemove[i].AsString.Equals(key) == false) continue;
+            // Only the first match is removed. CacheJSONArray adds a key only when it is absent, so
+            // no duplicates are expected.
+            _keysToRemove.Remove(i);
+            break;
+          }
+          catch (Exception e) {
+            Debug.LogError(e.GetBaseException());
+          }
         }
-        catch (Exception e) {
-          Debug.LogError(e.GetBaseException());
-        }
+
+        if (_cacheData.ContainsKey(key)) _cacheData.Remove(key);
+
+        // The stored removal list is rewritten in the same deferred action as the delete, so disk
+        // and memory stay in step once the action has run.
+        ExecuteOnMainThread(() => {
+          DeleteKey(key);
+          StoreData(KEY_FOR_KEYS, _keysToRemove.ToString());
+        });
       }
-
-      if (_cacheData.ContainsKey(key)) _cacheData.Remove(key);
-
-      // The stored removal list is rewritten in the same deferred action as the delete, so disk
-      // and memory stay in step once the action has run.
-      ExecuteOnMainThread(() => {
-        DeleteKey(key);
-        StoreData(KEY_FOR_KEYS, _keysToRemove.ToString());
-      });
     }
 
     #endregion
@@ -481,17 +494,22 @@ namespace AlreNor.Services.DevTools.Cache {
     #region Private Methods
 
     private static void CheckIfInitialized() {
-      if (IsInitiliazed == false) Initialize();
+      lock (_lock) {
+        if (IsInitiliazed == false) Initialize();
+      }
     }
 
     private static void ExecuteOnMainThread(Action action) {
       // On the main thread the writes happen now. From any other thread they are queued for the
       // next Update, because PlayerPrefs may only be called from the main thread.
+      Action lockedAction = () => {
+        lock (_lock) action.Invoke();
+      };
       if (Equals(MainThread, Thread.CurrentThread)) {
-        action.Invoke();
+        lockedAction.Invoke();
       }
       else {
-        MainThreadExecutor.ExecuteInUpdate(action);
+        MainThreadExecutor.ExecuteInUpdate(lockedAction);
       }
     }
 

@@ -14,6 +14,7 @@ namespace AlreNor.Services.DevTools.Event
 
         public void Dispose()
         {
+            if (!_listenerRef.IsDisposed()) OnDispose();
             _listenerRef.Dispose();
         }
         
@@ -24,6 +25,7 @@ namespace AlreNor.Services.DevTools.Event
         
         public void Dispose(bool disposing)
         {
+            if (disposing && !_listenerRef.IsDisposed()) OnDispose();
             _listenerRef.Dispose(disposing);
         }
 

@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace AlreNor.Services.DevTools.Event
 {
-    internal class HandlerId : IHandler
+    internal abstract class HandlerId : IHandler
     {
         public int Id;
         public readonly IListenerRef Listener;
@@ -19,6 +19,10 @@ namespace AlreNor.Services.DevTools.Event
         {
             return Id;
         }
+
+        // The value is cast to the listener's own type, so a listener of a base type also receives
+        // values triggered with a derived type.
+        public abstract void Invoke(object value);
     }
     
     internal class Handler<T> : HandlerId
@@ -28,6 +32,11 @@ namespace AlreNor.Services.DevTools.Event
         public Handler(IListenerRef listener, Action<T> action, int id) : base(listener, id)
         {
             HandlerAction = action;
+        }
+
+        public override void Invoke(object value)
+        {
+            HandlerAction((T) value);
         }
     }
     
@@ -91,19 +100,21 @@ namespace AlreNor.Services.DevTools.Event
                 Debug.LogWarning("Event " + eventName + " triggered but there is no body to listen... \n" +  eventName + " is very sad");
                 return;
             }
-            for (int index = 0; index < _listener[eventName].Count; index++)
+            // The list is held here: a handler that unlistens the last listener removes the event's key.
+            List<object> handlers = _listener[eventName];
+            for (int index = 0; index < handlers.Count; index++)
             {
-                var listenerSender = (Handler<T>) _listener[eventName][index];
+                var listenerSender = (HandlerId) handlers[index];
                 if (listenerSender.Listener.IsDisposed())
                 {
                     index--;
-                    _listener[eventName].Remove(listenerSender);
+                    handlers.Remove(listenerSender);
                     continue;
                 }
                 
                 // Create a new instance so each handler will have his own sender
                 T value = GetValue(eventValue);
-                listenerSender.HandlerAction(value);
+                listenerSender.Invoke(value);
             }
         }
         

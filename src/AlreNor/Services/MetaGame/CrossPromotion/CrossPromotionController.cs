@@ -81,10 +81,10 @@ namespace AlreNor.Services.MetaGame.CrossPromotion
                     // play silently.
                     crt_advertVideoStream.audioOutputMode = VideoAudioOutputMode.Direct;
                     crt_advertVideoStream.SetDirectAudioMute(0, true);
-                    // Prepare starts buffering the URL ahead of time, and Stop keeps playback from
-                    // starting until a view calls Play.
-                    crt_advertVideoStream.Prepare();
+                    // Stop comes before Prepare, as it drops what was prepared. Prepare starts
+                    // buffering the URL ahead of time; playback waits until a view calls Play.
                     crt_advertVideoStream.Stop();
+                    crt_advertVideoStream.Prepare();
 
                     if (crossPromotionVideoPlayer.ContainsKey(crtpromo.AdsType))
                     {
