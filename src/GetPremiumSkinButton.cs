@@ -55,6 +55,7 @@ public class GetPremiumSkinButton : MonoBehaviour {
                 Debug.LogError(err);
                 _isPlayingRewarded = false;
                 _button.interactable = true;
+                gameObject.SetActive(true);
             });
         });
 

@@ -182,8 +182,8 @@ public class MyUIController : MonoBehaviour
     public void UpdateLevelTexts(int stageIndex)
     {
         // Integer division rounds the goal up to the next multiple of ten, e.g. stageIndex 0 gives
-        // "Level 1 / 10" and stageIndex 14 gives "Level 15 / 20".
-        _levelText.ForEach(lt => { lt.SetText("Level " + (stageIndex + 1) + " / " + (((stageIndex + 1) / 10 + 1) * 10)); });
+        // "Level 1 / 10", stageIndex 9 gives "Level 10 / 10" and stageIndex 14 gives "Level 15 / 20".
+        _levelText.ForEach(lt => { lt.SetText("Level " + (stageIndex + 1) + " / " + ((stageIndex / 10 + 1) * 10)); });
     }
 
     public void UpdateInfiniteScoreTexts(int score)

@@ -44,8 +44,8 @@ public class RewardedButton : MonoBehaviour
 	void OnEnable()
 	{
 		Init();
-		// A listener is added on every enable and never removed, so repeated enables make one
-		// click run Init several times.
+		// Removed first so that repeated enables keep a single listener.
+		_button.onClick.RemoveListener(Init);
 		_button.onClick.AddListener(Init);
 	}
 

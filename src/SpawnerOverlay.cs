@@ -61,6 +61,11 @@ public class SpawnerOverlay : MonoBehaviour
             _nbPatternSpawn++;
             _lastPatternPosition = patternController.transform.position;
             return patternController.transform;
+        }).Catch(err =>
+        {
+            // A failed spawn frees the next request instead of stalling endless play.
+            Debug.LogError(err);
+            _patternIsSpawned = true;
         });
     }
 
@@ -82,10 +87,11 @@ public class SpawnerOverlay : MonoBehaviour
             }).Catch(err =>
             {
                 Debug.LogError(err);
+                _patternIsSpawned = true;
             });
             
             // Patterns are spawned one at a time, polling every 0.1 seconds until the current one
-            // finishes. If a spawn fails the flag stays false and this loop never ends.
+            // finishes. A failed spawn is logged and the stage goes on with the next pattern.
             while (_patternIsSpawned == false)
             {
                 yield return delayWait;

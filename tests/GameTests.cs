@@ -293,6 +293,14 @@ public class GameTests : GameTestBase
         Assert.Equal(1, AdsCenter.Instance.RewardedShown);
         Assert.True(MyShopController.Instance.Slots.First(s => s.Product.ProductId == "diamond").LocalIsOwned);
         Assert.True(Active("NewUniqueSkinPopup"));
+
+        // A claim that fails (the diamond is claimed already) shows the button again.
+        var diamond = MyShopController.Instance.Slots.First(s => s.Product.ProductId == "diamond");
+        diamond.gameObject.GetComponentInParent<MyProductContainer>().RewardedButtonScript.SetFromShopProduct(diamond.Product);
+        Assert.True(Click("ShopRewardedSkinButton"));
+        Host.RunFrames(5);
+        Assert.Equal(2, AdsCenter.Instance.RewardedShown);
+        Assert.True(Active("ShopRewardedSkinButton"));
         Assert.True(ClickSlot("diamond"));
         Host.RunFrames(2);
         Assert.Equal("diamond", PlayerSkinController.Instance.EquipedSkinId);

@@ -23,6 +23,7 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> listeners = new();
         public void AddListener(UnityAction call) => listeners.Add(call);
+        public void RemoveListener(UnityAction call) => listeners.RemoveAll(listener => listener == call);
         internal void Invoke() { foreach (var call in listeners.ToArray()) call(); }
     }
 }
