@@ -1,9 +1,8 @@
 /// <summary>
-/// The two ways to play. LEVEL_MODE is the stage mode under the name SpawnerOverlay uses.
+/// The two ways to play.
 /// </summary>
 public enum GameMode
 {
     STAGE,
-    INFINITE,
-    LEVEL_MODE = STAGE
+    INFINITE
 }

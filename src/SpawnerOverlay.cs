@@ -36,7 +36,7 @@ public class SpawnerOverlay : MonoBehaviour
     {
         switch (newGameMode)
         {
-            case GameMode.LEVEL_MODE:
+            case GameMode.STAGE:
                 manager.selectedLaw = LAW_TYPE.LEVEL;
                 break;
             case GameMode.INFINITE:
