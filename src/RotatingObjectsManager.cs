@@ -8,8 +8,6 @@ public class RotatingObjectsManager : MonoBehaviour
     /// </summary>
     public static readonly List<RotatingObject> RotatingObjects = new List<RotatingObject>();
 
-    private List<RotatingObject> RotatingObjects2 = new List<RotatingObject>();
-
     private void Update()
     {
         RotatingObjects.ForEach(rotObj =>
@@ -17,7 +15,5 @@ public class RotatingObjectsManager : MonoBehaviour
             // Speed 1 turns 24 degrees per second about z.
             rotObj.transform.Rotate(0, 0, rotObj.Speed * Time.deltaTime * 24f);
         });
-
-        RotatingObjects2 = RotatingObjects;
     }
 }
