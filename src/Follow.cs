@@ -113,9 +113,9 @@ public class Follow : MonoBehaviour
 
 		// Frame-rate dependent: each frame covers a fixed fraction of the gap, by default 0.1875.
 		// At timeScale 0 the camera does not move.
-		Vector3 smoothPosition_ = Vector3.Lerp(transform.position, _desiredPosition,
+		Vector3 smoothPosition = Vector3.Lerp(transform.position, _desiredPosition,
 			config._smoothSpeed * 1.5f * Time.timeScale);
-		transform.position = smoothPosition_;
+		transform.position = smoothPosition;
 	}
 
 	private IEnumerator FollowTargetLate()
@@ -152,14 +152,14 @@ public class Follow : MonoBehaviour
 
 		// The position is computed now and applied later, so the camera trails the target by
 		// _deltaTime.
-		Vector3 smoothPosition_ = Vector3.Lerp(transform.position, _desiredPosition,
+		Vector3 smoothPosition = Vector3.Lerp(transform.position, _desiredPosition,
 			config._smoothSpeed * 1.5f * Time.timeScale);
 		yield return new WaitForSeconds(config._deltaTime);
 
 		// Checked again because the delay may have been set to 0 during the wait.
 		if (config._deltaTime > 0)
 		{
-			transform.position = smoothPosition_;
+			transform.position = smoothPosition;
 		}
 	}
 }

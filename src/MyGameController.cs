@@ -102,16 +102,16 @@ public class MyGameController : AlreNor.Template.GameController {
 
     private void Patch() {
         PatchingApplier.RegisterPatch("1.4.0", () => {
-            AchievementsController.GetOne("totalNbShopRewardedSeen").Then(delegate (Achievement Achievement) {
-                List<AchievementThreshold> unlockedThresholds = Achievement.GetUnlockedThresholds();
-                foreach(AchievementThreshold things in unlockedThresholds) {
+            AchievementsController.GetOne("totalNbShopRewardedSeen").Then(delegate (Achievement achievement) {
+                List<AchievementThreshold> unlockedThresholds = achievement.GetUnlockedThresholds();
+                foreach(AchievementThreshold threshold in unlockedThresholds) {
                     // A threshold whose prize ProductId is "skin7" sets and claims "skin7Rewarded"
                     // to 1, once per unlocked threshold.
-                    string AchievementText = things.Prize.ProductId + "Rewarded";
-                    AchievementsController.SetUserValueAndClaim(AchievementText, 1).Then(delegate (AchievementReward rewards) {
-                        Debug.Log(" !/: !/: !/: !/: !/: !/: !/: !/: !/: !/: !/: !/: !/: !/: !/: !/: !/: !/: !/: !/: !/: success with " + AchievementText);
+                    string achievementText = threshold.Prize.ProductId + "Rewarded";
+                    AchievementsController.SetUserValueAndClaim(achievementText, 1).Then(delegate (AchievementReward rewards) {
+                        Debug.Log(" !/: !/: !/: !/: !/: !/: !/: !/: !/: !/: !/: !/: !/: !/: !/: !/: !/: !/: !/: !/: !/: success with " + achievementText);
                     }).Catch(Debug.LogError);
-                };
+                }
             });
         });
 

@@ -39,7 +39,7 @@ public class MyStageController : MonoBehaviour {
     int _totalNbNewHighScore;
     int _totalNbDeath;
     //////////////////////////////////////////////////////
-    /// plublic
+    /// public
 
     public void SetGameMode(GameMode newGameMode) {
         // Despawning comes before spawning. The infinite despawner is active only in INFINITE.
@@ -85,7 +85,7 @@ public class MyStageController : MonoBehaviour {
         });
 
         // stageController
-        EventListenerCenter.GetPool("stageController").SubscribeUntilDestroy<bool>("timeToRestart", gameObject, delegate (bool _foo) {
+        EventListenerCenter.GetPool("stageController").SubscribeUntilDestroy<bool>("timeToRestart", gameObject, delegate (bool timeToRestart) {
             Restart();
         });
 
@@ -306,7 +306,7 @@ public class MyStageController : MonoBehaviour {
 
     public void StartRewardedToRevive() {
         // The bool result is ignored, and any resolution revives.
-        _adsManager.StartRewarded().Then(delegate (bool foo) {
+        _adsManager.StartRewarded().Then(delegate (bool rewardedSeen) {
             Revive();
 
             // The rewarded type follows the mode at the moment the ad completes.

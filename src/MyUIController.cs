@@ -109,9 +109,9 @@ public class MyUIController : MonoBehaviour
 
         EventDispatcher.Listen<GameMode>(_listenerRef, "setGameMode", DispElementFromGameMode);
         EventDispatcher.Listen<int>(_listenerRef, "newCurrentInfiniteScore", UpdateInfiniteScoreTexts);
-        EventListenerCenter.GetPool("sound").SubscribeUntilDestroy<bool>("isMuted", gameObject, foo =>
+        EventListenerCenter.GetPool("sound").SubscribeUntilDestroy<bool>("isMuted", gameObject, isMuted =>
         {
-            if (foo)
+            if (isMuted)
             {
                 _soundButtonOn.ForEach(sb => { sb.SetActive(false); });
                 _soundButtonOff.ForEach(sb => { sb.SetActive(true); });
@@ -122,7 +122,7 @@ public class MyUIController : MonoBehaviour
                 _soundButtonOff.ForEach(sb => { sb.SetActive(false); });
             }
         });
-        EventListenerCenter.GetPool("player").SubscribeUntilDestroy<bool>("finish", gameObject, foo =>
+        EventListenerCenter.GetPool("player").SubscribeUntilDestroy<bool>("finish", gameObject, finished =>
         {
             DispEndStageMenu();
         });

@@ -17,8 +17,8 @@ public class SetGameModeAnimController : MonoBehaviour {
     {
         _thisAnimator = gameObject.GetComponent<Animator>();
 
-        ListenerRef ref1 = new ListenerRef();
-        EventDispatcher.Listen<GameMode>(ref1, "setGameMode", delegate (GameMode newGameMode)
+        ListenerRef listenerRef = new ListenerRef();
+        EventDispatcher.Listen<GameMode>(listenerRef, "setGameMode", delegate (GameMode newGameMode)
         {
             switch (newGameMode)
             {

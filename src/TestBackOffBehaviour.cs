@@ -8,7 +8,7 @@ using UnityEngine;
 public class TestBackOffBehaviour : MonoBehaviour
 {
     private ExponentialBackOff backOff;
-    private int test;
+    private int nbTries;
 
     void Start()
     {
@@ -20,9 +20,9 @@ public class TestBackOffBehaviour : MonoBehaviour
     private void ActionToTest()
     {
         Debug.Log("Time : " + DateTime.Now);
-        test++;
-        Debug.Log("Check : " + test);
-        if (test > 10)
+        nbTries++;
+        Debug.Log("Check : " + nbTries);
+        if (nbTries > 10)
         {
             backOff.Succeded();
         }

@@ -252,7 +252,7 @@ public class MetaGameTests : GameTestBase
     public void BackOffSucceedsOnTheEleventhCallWithGrowingDelays()
     {
         var behaviour = new GameObject("backoff").AddComponent<TestBackOffBehaviour>();
-        var counter = typeof(TestBackOffBehaviour).GetField("test", BindingFlags.Instance | BindingFlags.NonPublic);
+        var counter = typeof(TestBackOffBehaviour).GetField("nbTries", BindingFlags.Instance | BindingFlags.NonPublic);
         var calls = new List<float>();
         for (int frame = 0; frame < 2000; frame++)
         {

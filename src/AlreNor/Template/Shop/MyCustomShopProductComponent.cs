@@ -90,13 +90,13 @@ namespace AlreNor.Template.Shop {
 				if (Product.Level == ShopProduct.LEVELS.LEGENDARY) {
 					Product.GetAchievementThresholds()
 						.Then(thresholds => {
-							foreach (AchievementThreshold achievement in thresholds) {
+							foreach (AchievementThreshold threshold in thresholds) {
 								// Thresholds with this id are skipped, so their description is
 								// never shown.
-								if (achievement.Achievement.Id == "totalNbShopRewardedSeen") {
+								if (threshold.Achievement.Id == "totalNbShopRewardedSeen") {
 									continue;
 								}
-								_myShopController.SetAchievementDescriptionText(achievement.Description);
+								_myShopController.SetAchievementDescriptionText(threshold.Description);
 								_myShopController.DrawAllShopProductComponent(true);
 								_myShopController.IsChangingSkin = false;
 							}
@@ -113,9 +113,9 @@ namespace AlreNor.Template.Shop {
 				}
 				else {
 					Product.GetAchievementThreshold()
-						.Then(achievement =>
+						.Then(threshold =>
 						{
-							_myShopController.SetAchievementDescriptionText(achievement.Description);
+							_myShopController.SetAchievementDescriptionText(threshold.Description);
 							_myShopController.DrawAllShopProductComponent(true);
 							_myShopController.IsChangingSkin = false;
 						})
@@ -198,9 +198,9 @@ namespace AlreNor.Template.Shop {
 	    public void Activate()
 	    {
 		    ShopController.ActivateProduct(Product)
-			    .Then(thing =>
+			    .Then(product =>
 			    {
-					_playerSkinController.SetSkin(thing.ProductId);
+					_playerSkinController.SetSkin(product.ProductId);
 				    _myShopController.DrawAllShopProductComponent();
 			    })
 			    .Catch(err =>

@@ -45,8 +45,8 @@ namespace AlreNor.Services.DevTools.EventListener
         public void SubscribeUntilDestroy<T>(string key, GameObject target, Action<T, T> action,
             Func<T, T, bool> filter = null)
         {
-            var retval = GetNotification<T>(key);
-            retval.Subscribe(action, filter).TakeUntilDestroy(target);
+            var property = GetNotification<T>(key);
+            property.Subscribe(action, filter).TakeUntilDestroy(target);
         }
 
         /// <summary>

@@ -39,13 +39,13 @@ namespace AlreNor.Services.MetaGame.CrossPromotion
         }
         public override JSONObject ToJSON()
         {
+            JSONObject json = new JSONObject();
             JSONObject promoMedia = new JSONObject();
-            JSONObject categories = new JSONObject();
-            categories.Add("url", URL);
-            categories.Add("width", Width);
-            categories.Add("height", Height);
-            promoMedia.Add(typeKey, categories);
-            return promoMedia;
+            promoMedia.Add("url", URL);
+            promoMedia.Add("width", Width);
+            promoMedia.Add("height", Height);
+            json.Add(typeKey, promoMedia);
+            return json;
         }
         /// <summary>
         /// The first call downloads and stores the sprite; later calls resolve right away from the
