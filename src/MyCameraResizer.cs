@@ -16,7 +16,7 @@ public class MyCameraResizer : MonoBehaviour
 	private void Start()
 	{
 		float wantedRatio = Ratio.x / Ratio.y;
-		float currentRatio = (float) Screen.width / (float) Screen.height;
+		float currentRatio = (float) Screen.width / Screen.height;
 		// Example: a 9:16 design on a 9:19.5 screen gives 0.5625 / 0.4615, about 1.22.
 		float ratio = wantedRatio / currentRatio;
 

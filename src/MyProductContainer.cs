@@ -53,10 +53,9 @@ if(_rewardedButtonObj == null)
         return ShopController.GetCategory("skin")
             .Then(category =>
             {
-                // Keeps only skins whose level, cast to int, equals Lvl, so SetLvl must run first.
+                // Keeps only skins whose level equals Lvl, so SetLvl must run first.
                 foreach (var product in category.Products.Values)
-                    if (
-                        (int)product.Level == Lvl)
+                    if (product.Level == Lvl)
                         shopProductFilter.Add(product);
                 ShopProducts = shopProductFilter;
 

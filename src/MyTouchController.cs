@@ -39,18 +39,18 @@ public class MyTouchController : MonoBehaviour
                 IncrementTotalNbUiClick();
             } else {
                 // Screen touches become world positions at distance zero from Cam.
-                Vector2 pos = (Vector2) finger.GetWorldPosition (0.0f, Cam);
+                Vector2 pos = finger.GetWorldPosition (0.0f, Cam);
                 FirstClick (pos);
             }
         };
 
         Lean.Touch.LeanTouch.OnFingerSet = delegate (Lean.Touch.LeanFinger finger) {
-            Vector2 pos = (Vector2) finger.GetWorldPosition (0.0f, Cam);
+            Vector2 pos = finger.GetWorldPosition (0.0f, Cam);
             HoldClick (pos);
         };
 
         Lean.Touch.LeanTouch.OnFingerUp = delegate (Lean.Touch.LeanFinger finger) {
-            Vector2 pos = (Vector2) finger.GetWorldPosition (0.0f, Cam);
+            Vector2 pos = finger.GetWorldPosition (0.0f, Cam);
             ReleaseClick (pos);
         };
 	}

@@ -69,8 +69,7 @@ public class ProgressBarControler : MonoBehaviour
 	{
         // Floored, so 0.999 shows as 99%, and 100% only appears once the player actually reaches
         // the end.
-        int _percentProgress = Mathf.FloorToInt(_unitProgressValue * 100f);
-		return _percentProgress;
+        return Mathf.FloorToInt(_unitProgressValue * 100f);
 	}
 
     #endregion

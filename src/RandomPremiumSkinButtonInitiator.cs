@@ -61,9 +61,8 @@ public class RandomPremiumSkinButtonInitiator : MonoBehaviour
             return;
         }
         
-        var skinShopProduct = new ShopProduct(); 
         // The integer Random.Range excludes its maximum, so a count of 4 picks index 0 to 3.
-        skinShopProduct = PremiumSkinShopProducts[Random.Range(0, PremiumSkinShopProducts.Count)];
+        var skinShopProduct = PremiumSkinShopProducts[Random.Range(0, PremiumSkinShopProducts.Count)];
         
         _getPremiumSkinButton.SetFromShopProduct(skinShopProduct);
     }

@@ -24,7 +24,7 @@ public class ShopMenuController : MonoBehaviour
     public void Disp(ShopProduct sp)
     {
         gameObject.SetActive(true);
-        FindPageFromShopProductLevel((int)sp.Level);
+        FindPageFromShopProductLevel(sp.Level);
     }
 
     private void FindPageFromShopProductLevel(int spLevel)
