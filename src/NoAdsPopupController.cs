@@ -38,7 +38,7 @@ public class NoAdsPopupController : MonoBehaviour
             return;
         }
         
-        var infos = IAPManager.Instance.GetLocalizedInfos("com.alrenor.dashvalley.noads");
+        var infos = IAPManager.Instance.GetLocalizedInfos(AdsManager.NoAdsProductId);
         if (infos == null)
         {
             return;

@@ -9,7 +9,7 @@ public class RandomPremiumSkinButtonInitiator : MonoBehaviour
     [HideInInspector]
     public List<ShopProduct> PremiumSkinShopProducts = new List<ShopProduct>();
 
-    private readonly int _rewardedSkinLvl = 3;
+    private readonly int _rewardedSkinLvl = ShopProduct.LEVELS.LEGENDARY;
 
     private GetPremiumSkinButton _getPremiumSkinButton;
 

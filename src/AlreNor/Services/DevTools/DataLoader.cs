@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using AlreNor.Libs.JSON;
 using AlreNor.Services.DevTools.Cache;
+using AlreNor.Services.DevTools.Logger;
 using AlreNor.Services.DevTools.Request;
 using AlreNor.Tools.Extensions;
 using AlreNor.Tools.Unity;
@@ -347,7 +348,7 @@ namespace AlreNor.Services.DevTools
                 return data;
             }).Catch(error =>
             {
-                if (poolRequest && error != null && error.Message == "Cannot resolve destination host")
+                if (poolRequest && error != null && error.Message == AlreNorError.NO_CONNECTION_MESSAGE)
                 {
                     REQUESTS_POOL.AddRequest(new APIRequest(route, parameters, useAppSlug, adminUse));
                 }
@@ -376,7 +377,7 @@ namespace AlreNor.Services.DevTools
             ).Then(apiResponse => dataKey != null ? apiResponse.Data[dataKey].AsObject : apiResponse.Data
             ).Catch(error =>
             {
-                if (poolRequest && error != null && error.Message == "Cannot resolve destination host")
+                if (poolRequest && error != null && error.Message == AlreNorError.NO_CONNECTION_MESSAGE)
                 {
                     REQUESTS_POOL.AddRequest(new APIRequest(route, parameters, useAppSlug, adminUse));
                 }
