@@ -4,10 +4,6 @@ using UnityEngine;
 using Random = UnityEngine.Random;
 public class MyAdsManager : AdsManager
 {
-  public MyAdsManager()
-  {
-  }
-
   public void Init()
   {
     // Missing cache entry means ads are still shown.

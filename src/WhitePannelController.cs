@@ -3,10 +3,6 @@ using UnityEngine;
 
 public class WhitePannelController : MonoBehaviour
 {
-    public WhitePannelController()
-    {
-    }
-
     public void Init()
     {
         // Registers a handler for the player die event. The handler ignores the value.

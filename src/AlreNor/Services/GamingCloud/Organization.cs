@@ -6,9 +6,6 @@ namespace AlreNor.Services.GamingCloud
 {
     public class Organization : JSONBasedClass
     {
-        public Organization() : base()
-        {
-        }
         public string Name
         {
             get;

@@ -8,8 +8,6 @@ namespace AlreNor.Services.MetaGame.Chest
     /// </summary>
     public class Probability : JSONBasedClass
     {
-        public Probability() { }
-
         public string CategoryId { get; private set; }
         public int Quantity { get; private set; }
         public int ItemProbability { get; private set; }

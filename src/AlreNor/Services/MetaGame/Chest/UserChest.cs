@@ -11,8 +11,6 @@ namespace AlreNor.Services.MetaGame.Chest
     /// </summary>
     public class UserChest : ChestProduct
     {
-        public UserChest() : base() { }
-
         public string UserCategoryProductOwnerShipId { get; private set; }
         public string UserCategoryActivatedId { get; private set; }
         public bool IsActivated { get; private set; }
